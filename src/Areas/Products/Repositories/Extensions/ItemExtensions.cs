@@ -1,0 +1,76 @@
+using CustomerShop.Domain.Areas.Debtor.Model;
+using CustomerShop.Domain.Areas.Debtor.Repositories.Queries;
+using CustomerShop.Domain.Areas.Products.Model;
+using CustomerShop.Domain.Areas.Products.Repositories.Queries;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace CustomerShop.Domain.Areas.Products.Repositories.Extensions
+{
+    public static class ItemExtensions
+    {
+        /// <summary>
+        /// An item is sales ready when its manufacturer is not blacklisted, its total stock is
+        /// above zero and its retail price with VAT under the shop setting is above zero.
+        /// </summary>
+        public static IEnumerable<T> ItemIsSalesReady<T>(this IEnumerable<T> items, DebtorContext context) where T : Item
+        {
+            return items
+                .Where(p => !context.ManufacturerBlackList.Contains(p.ManufacturerId))
+                .Where(i => i.TotalQuantityInStock > 0)
+                .Where(i => i.RetailPriceWithVAT(context.ShopSetting) > 0);
+        }
+
+        public static Item Item(this ItemRepository repository, DebtorContext context, int itemId)
+        {
+            return Item(repository, context.CustomerId, itemId);
+        }
+
+        public static Item Item(this ItemRepository repository, int customerId, int itemId)
+        {
+
+            var q = new ItemsByIdsQuery(customerId, new[] { itemId } );
+
+            var item = repository.Query(q);
+
+            // Can return the appended PaymentFee when the id is missing or filtered out, because
+            // ItemsByIdsQuery always adds it last.
+            return item.FirstOrDefault();
+        }
+
+        public static T Item<T>(this ItemRepository repository, DebtorContext context, int itemId) where T : Item
+        {
+            var q = new ItemsByIdsQuery(context.CustomerId, new[] { itemId });
+                        
+            var item = repository.Query(q);            
+
+            // Returns null when the first item is not a T.
+            return item.FirstOrDefault() as T;
+        }
+
+        public static Item Service(this ItemRepository repository, DebtorContext context, Rim rim)
+        {
+            // Picks the service item by rim size: 16 and below, 17 to 19, and above 19.
+            int itemId = rim.RimSize <= 16 ? 201298 : rim.RimSize <= 19 ? 201299 : 201300;
+            var q = new ItemsByIdsQuery(context.CustomerId, new[] { itemId } );
+
+            var item = repository.Query(q);
+
+            return item.FirstOrDefault();
+        }
+
+       
+
+        public static Item Fee(this ItemRepository repository, DebtorContext context)
+        {
+            // PaymentFee is appended after the queried items, so FirstOrDefault returns the
+            // database item when it is found and not filtered out.
+            var q = new ItemsByIdsQuery(context.CustomerId, new[] { 8002000 });
+
+            var item = repository.Query(q);
+
+            return item.FirstOrDefault();
+        }
+    }
+}
