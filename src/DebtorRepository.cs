@@ -1,4 +1,4 @@
-using System.Linq; using System.Data; using System.Data.SqlClient; using System.Collections.Generic; using Dapper; using CustomerShop.Domain.Model; using CustomerShop.Domain.Config; namespace CustomerShop.Domain.Repositories { public class DebtorRepository : Repository {
+using System.Linq; using System.Data; using System.Data.SqlClient; using System.Collections.Generic; using Dapper; using CustomerShop.Domain.Model; namespace CustomerShop.Domain.Repositories { public class DebtorRepository : Repository {
         protected override string ConnectionStringSettingName
         {
             get

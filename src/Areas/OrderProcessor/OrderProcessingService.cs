@@ -10,7 +10,6 @@ using CustomerShop.Domain.Areas.OrderProcessor.Tasks.OrderConfirmationCopy;
 using CustomerShop.Domain.Areas.OrderProcessor.Tasks.OrderSummary;
 using CustomerShop.Domain.Areas.Products.Repositories;
 using CustomerShop.Domain.Areas.Versioning;
-using CustomerShop.Domain.Logging;
 using CustomerShop.Domain.Tasks;
 using log4net;
 

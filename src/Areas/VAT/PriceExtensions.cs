@@ -1,6 +1,5 @@
 using CustomerShop.Domain.Areas.Debtor.Model;
 using CustomerShop.Domain.Areas.VAT.Models;
-using CustomerShop.Domain.Services;
 using System.Globalization;
 
 namespace CustomerShop.Domain.Areas.VAT

@@ -17,7 +17,7 @@ namespace CustomerShop.Domain.Repositories.Queries
                 from cs.cars 
                 where [StandardProgram] = 1
                 order by brand, series";
-            return connection.Query<Car>(sqlSelect, null, null, true).ToList();
+            return connection.Query<Car>(sqlSelect, (object)null, null, true).ToList();
         }
     }
 

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using CustomerShop.Domain.Areas.Debtor.Model;
 using CustomerShop.Domain.Areas.Products.Model;
+using CustomerShop.Domain.Areas.VAT;
 using CustomerShop.Domain.Areas.VAT.Models;
 using CustomerShop.Domain.Model;
 using CustomerShop.Domain.Utilities.JSON;

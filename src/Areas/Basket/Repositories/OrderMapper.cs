@@ -1,5 +1,4 @@
 using CustomerShop.Domain.Areas.Basket.Model;
-using CustomerShop.Domain.Areas.Sale.Model;
 using DapperExtensions.Mapper;
 
 namespace CustomerShop.Domain.Areas.Basket.Repositories

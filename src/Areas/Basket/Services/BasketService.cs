@@ -67,7 +67,7 @@ namespace CustomerShop.Domain.Areas.Basket.Services
             // items is returned unsaved.
             if (!fixedItems.Any()) return;
             foreach (var item in fixedItems)
-                order.Add(context, item, 1);
+                order.Add(context, item, 1, 0);
             new OrderRepository().SaveOrUpdate(order);
         }
 

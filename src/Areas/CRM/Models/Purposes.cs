@@ -12,6 +12,8 @@ namespace CustomerShop.Domain.Areas.CRM.Models
         MorningMeeting = 35,
         Counselling = 41,
         Fair = 50,
-        ConstructionSite = 53
+        ConstructionSite = 53,
+        Advice = 60,
+        Other = 99
     }
 }

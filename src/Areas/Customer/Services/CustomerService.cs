@@ -3,7 +3,6 @@ using System.Runtime.Caching;
 using System.Web;
 using System.Web.Hosting;
 using CustomerShop.Domain.Areas.Basket.Model;
-using CustomerShop.Domain.Areas.Debtor.Mapping;
 using CustomerShop.Domain.Areas.VAT.Models;
 
 namespace CustomerShop.Domain.Areas.Customer.Services

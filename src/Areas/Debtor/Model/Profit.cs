@@ -33,8 +33,8 @@ namespace CustomerShop.Domain.Areas.Debtor.Model
                 return 0;
             }
 
-            var relativePrice = (itemPrice/100)*t.RelativeMarkup;
-            return (float) (itemPrice + relativePrice + t.AbsoluteMarkup);
+            var relativePrice = ((decimal)itemPrice/100)*t.RelativeMarkup;
+            return (float) ((decimal)itemPrice + relativePrice + t.AbsoluteMarkup);
         }
 
         /// <summary>

@@ -1,4 +1,3 @@
-using CustomerShop.Domain.Areas.Customer.Extensions;
 using CustomerShop.Domain.Areas.Customer.Services;
 using CustomerShop.Domain.Areas.Localization.Extensions;
 using CustomerShop.Domain.Areas.VAT.Models;

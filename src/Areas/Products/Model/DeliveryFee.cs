@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CustomerShop.Domain.Areas.Basket.Exceptions;
 using CustomerShop.Domain.Areas.Basket.Model;
 using CustomerShop.Domain.Areas.Debtor.Model;
 using CustomerShop.Domain.Areas.Debtor.Services;
-using CustomerShop.Domain.Areas.DtoMapping;
-using CustomerShop.Domain.Areas.Select.Model.Priceschema;
 using CustomerShop.Domain.Areas.VAT.Models;
 using Lds.MongoWrap;
 using MongoDB.Bson.Serialization.Attributes;

@@ -1,4 +1,3 @@
-using CustomerShop.Domain.Areas.Select.Model;
 using System.Collections.Generic;
 using System.Data.Linq.Mapping;
 using CustomerShop.Domain.Areas.Upsale.Model;

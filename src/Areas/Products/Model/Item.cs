@@ -6,7 +6,6 @@ using System.Text.RegularExpressions;
 using CustomerShop.Domain.Areas.Basket.Model;
 using CustomerShop.Domain.Areas.Debtor.Model;
 using CustomerShop.Domain.Areas.Debtor.Services;
-using CustomerShop.Domain.Areas.Select.Model;
 using CustomerShop.Domain.Areas.Upsale.Model;
 using CustomerShop.Domain.Areas.VAT.Models;
 using CustomerShop.Domain.Extensions;
@@ -14,7 +13,6 @@ using CustomerShop.Domain.Model;
 using Lds.MongoWrap;
 using MongoDB.Bson.Serialization.Attributes;
 using Newtonsoft.Json;
-using CustomerShop.Domain.Areas.Customer.Model;
 using CustomerShop.Domain.Areas.Customer.Services;
 
 namespace CustomerShop.Domain.Areas.Products.Model

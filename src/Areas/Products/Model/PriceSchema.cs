@@ -4,15 +4,12 @@ using MongoDB.Bson.Serialization.Attributes;
 using Newtonsoft.Json;
 using System;
 using System.Data.Linq.Mapping;
-using CustomerShop.Domain.Areas.Customer.Model;
 using CustomerShop.Domain.Areas.Customer.Services;
 using CustomerShop.Domain.Areas.Debtor.Model;
 using CustomerShop.Domain.Areas.Debtor.Services;
-using CustomerShop.Domain.Areas.Select.Model;
 using CustomerShop.Domain.Areas.Upsale.Model;
 using CustomerShop.Domain.Areas.VAT.Models;
 using CustomerShop.Domain.Extensions;
-using CustomerShop.Domain.Helpers;
 using CustomerShop.Domain.Model;
 
 namespace CustomerShop.Domain.Areas.Products.Model

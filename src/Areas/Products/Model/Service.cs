@@ -4,7 +4,6 @@ using CustomerShop.Domain.Areas.Debtor.Model;
 using CustomerShop.Domain.Areas.Debtor.Services;
 using CustomerShop.Domain.Areas.VAT.Models;
 using CustomerShop.Domain.Extensions;
-using CustomerShop.Domain.Helpers;
 using CustomerShop.Domain.Model;
 using Lds.MongoWrap;
 using MongoDB.Bson.Serialization.Attributes;

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using CustomerShop.Domain.Model;
+using CustomerShop.Domain.Queries;
 using CustomerShop.Domain.Repositories;
 using CustomerShop.Domain.Repositories.Queries;
 

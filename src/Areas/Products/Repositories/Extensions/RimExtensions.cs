@@ -19,7 +19,7 @@ namespace CustomerShop.Domain.Areas.Products.Repositories.Extensions
         {
             using (var repo = new ItemRepository())
             {
-                return repo.Query(new ItemsByIdsQuery(context.CustomerId, id)).OfType<Rim>().FirstOrDefault();
+                return repo.Query(new ItemsByIdsQuery(context.CustomerId, new[] { id })).OfType<Rim>().FirstOrDefault();
             }
         }
 
@@ -28,19 +28,19 @@ namespace CustomerShop.Domain.Areas.Products.Repositories.Extensions
         /// </summary>
         public static Rim Rim(this ItemRepository itemRepository, DebtorContext context, int itemId)
         {
-            return itemRepository.Query(new ItemsByIdsQuery(context.CustomerId, itemId)).OfType<Rim>().FirstOrDefault();
+            return itemRepository.Query(new ItemsByIdsQuery(context.CustomerId, new[] { itemId })).OfType<Rim>().FirstOrDefault();
         }
 
         public static Tire Tire(this ItemRepository itemRepository, DebtorContext context, int itemId)
         {
-            return itemRepository.Query(new ItemsByIdsQuery(context.CustomerId, itemId)).OfType<Tire>().FirstOrDefault();
+            return itemRepository.Query(new ItemsByIdsQuery(context.CustomerId, new[] { itemId })).OfType<Tire>().FirstOrDefault();
         }
 
         public static Tire Tire(this DebtorContext context, int id)
         {
             using (var repo = new ItemRepository())
             {
-                return repo.Query(new ItemsByIdsQuery(context.CustomerId, id)).OfType<Tire>().FirstOrDefault();
+                return repo.Query(new ItemsByIdsQuery(context.CustomerId, new[] { id })).OfType<Tire>().FirstOrDefault();
             }
         }
     }
