@@ -1,0 +1,49 @@
+using System;
+using System.Linq;
+using CustomerShop.Domain.Areas.Basket.Model;
+using CustomerShop.Domain.Areas.Basket.Model.OrderEvents;
+using CustomerShop.Domain.Areas.Debtor.Model;
+using CustomerShop.Domain.Areas.Debtor.Services;
+using CustomerShop.Domain.Areas.Products.Model;
+using Xunit;
+
+namespace CustomerShop.Domain.Tests
+{
+    public class OrderTests
+    {
+        [Fact]
+        public void Removing_a_line_keeps_it_at_quantity_0_and_records_an_event_that_survives_EventsJson()
+        {
+            var context = new DebtorContext { ShopSetting = new ShopSetting { CustomerId = 1 } };
+            DebtorService.SetMocked(context);
+            try
+            {
+                var order = new Order(Guid.NewGuid(), 1)
+                    .Add(context, new Tire { ItemId = 1, CustomerPrice = 100 }, 2, 7)
+                    .Add(context, new Tire { ItemId = 2, CustomerPrice = 40 }, 1, 7);
+                var removed = order.Single(l => l.ItemId == 2);
+
+                order.Remove(removed, "Udsolgt");
+
+                Assert.Equal(0, removed.Quantity);
+                Assert.Equal(200m, order.TotalPrice);
+                // Remove zeroes the quantity only; the line keeps its stored VAT (10 of 50).
+                Assert.Equal(60m, order.TotalVat);
+                Assert.Equal(260m, order.TotalInclVat);
+                Assert.Equal(2, order.ItemCount());
+
+                var copy = new Order(order.Id, 1) { EventsJson = order.EventsJson };
+                var @event = Assert.IsType<OrderLineRemovedEvent>(Assert.Single(copy.Events));
+                Assert.Equal(order.Events.Single().EventId, @event.EventId);
+                Assert.Equal(removed.Id, @event.OrderLineId);
+                Assert.Equal(2, @event.ItemId);
+                Assert.Equal("Udsolgt", @event.Reason);
+                Assert.Equal(order.Id, @event.OrderId);
+            }
+            finally
+            {
+                DebtorService.SetMocked(null);
+            }
+        }
+    }
+}
