@@ -130,54 +130,25 @@ namespace SqlServer
             foreach (var st in TSql.Split(tokens))
             {
                 if (skip) { skip = false; continue; }
-                var w1 = st.Count > 1 ? st[1].Lower : "";
-                switch (st[0].Lower)
+                string w0 = st[0].Lower, w1 = st.Count > 1 ? st[1].Lower : "";
+                if (w0 == "set" && st.Count > 1 && st[1].Kind == K.Param) throw new SqlError("SET @variable is not supported here.");
+                if (w0 == "set" || w0 == "use" || w0 == "print") continue;   // nocount, identity_insert, isolation level ...
+                if (w0 == "if" && w1 != "@@trancount") throw new SqlError("IF is not supported here.");
+                if (w0 == "begin" && w1 != "tran" && w1 != "transaction") throw new SqlError("BEGIN blocks are not supported here.");
+                if (w0 == "return") return;
+                if (w0 == "if") skip = trancount == 0;
+                else if (w0 == "begin") BeginTransaction();
+                else if (w0 == "commit") Commit();
+                else if (w0 == "rollback") Rollback();
+                else if (w0 == "exec" || w0 == "execute") Exec(st, vars, results);
+                else if (w0 == "truncate") Statement(TSql.Lex("delete from " + TSql.Join(st.Skip(2))), vars, results);
+                else if (w0 == "create" && w1 == "schema")
                 {
-                    case "set":
-                        if (st.Count > 1 && st[1].Kind == K.Param) throw new SqlError("SET @variable is not supported here.");
-                        continue;   // nocount, identity_insert, isolation level ...
-                    case "use":
-                    case "print":
-                        continue;
-                    case "if":
-                        if (w1 != "@@trancount") throw new SqlError("IF is not supported here.");
-                        skip = trancount == 0;
-                        continue;
-                    case "begin":
-                        if (w1 != "tran" && w1 != "transaction") throw new SqlError("BEGIN blocks are not supported here.");
-                        BeginTransaction();
-                        continue;
-                    case "commit":
-                        Commit();
-                        continue;
-                    case "rollback":
-                        Rollback();
-                        continue;
-                    case "return":
-                        return;
-                    case "exec":
-                    case "execute":
-                        Exec(st, vars, results);
-                        continue;
-                    case "truncate":
-                        Statement(TSql.Lex("delete from " + TSql.Join(st.Skip(2))), vars, results);
-                        continue;
-                    case "create":
-                        if (w1 == "schema")
-                        {
-                            var schema = st[2].Lower;
-                            if (schema != "dbo" && db.Schemas.Add(schema)) NonQuery("ATTACH DATABASE ':memory:' AS [" + schema + "]");
-                            continue;
-                        }
-                        if (w1 == "table")
-                        {
-                            NonQuery(TSql.CreateTable(st, e => TSql.Join(Rewrite(e))));
-                            continue;
-                        }
-                        if (st.Take(4).Any(x => x.Is("index"))) continue;   // indexes change nothing the code sees
-                        break;
+                    if (st[2].Lower != "dbo" && db.Schemas.Add(st[2].Lower)) NonQuery("ATTACH DATABASE ':memory:' AS [" + st[2].Lower + "]");
                 }
-                Statement(st, vars, results);
+                else if (w0 == "create" && w1 == "table") NonQuery(TSql.CreateTable(st, e => TSql.Join(Rewrite(e))));
+                else if (w0 == "create" && st.Take(4).Any(x => x.Is("index"))) { }   // indexes change nothing the code sees
+                else Statement(st, vars, results);
             }
         }
 
@@ -188,6 +159,7 @@ namespace SqlServer
         {
             var t = Rewrite(st);
             bool changes = t[0].Is("insert") || t[0].Is("update") || t[0].Is("delete");
+            if (t[0].Is("create") && t[1].Is("temp")) NonQuery("DROP TABLE IF EXISTS temp." + t[3].Sql);   // left by a failed batch
             using (var cmd = Command(t, vars))
             using (var r = cmd.ExecuteReader())
             {
@@ -401,15 +373,13 @@ namespace SqlServer
     [SqliteFunction(Name = "len", Arguments = 1, FuncType = FunctionType.Scalar)]
     sealed class LenFunction : SqliteFunction
     {
-        public override object Invoke(object[] a) =>
-            a[0] is DBNull ? (object)DBNull.Value : (long)Convert.ToString(a[0], CultureInfo.InvariantCulture).TrimEnd(' ').Length;
+        public override object Invoke(object[] a) => a[0] is DBNull ? a[0] : (long)Convert.ToString(a[0], CultureInfo.InvariantCulture).TrimEnd(' ').Length;
     }
 
     [SqliteFunction(Name = "isnumeric", Arguments = 1, FuncType = FunctionType.Scalar)]
     sealed class IsNumericFunction : SqliteFunction
     {
-        public override object Invoke(object[] a) =>
-            a[0] is long || a[0] is double || (a[0] is string s && decimal.TryParse(s, NumberStyles.Number, CultureInfo.InvariantCulture, out _)) ? 1L : 0L;
+        public override object Invoke(object[] a) => a[0] is long || a[0] is double || (a[0] is string s && decimal.TryParse(s, NumberStyles.Number, CultureInfo.InvariantCulture, out _)) ? 1L : 0L;
     }
 
     [SqliteFunction(Name = "getdate", Arguments = 0, FuncType = FunctionType.Scalar)]

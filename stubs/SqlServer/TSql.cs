@@ -38,66 +38,52 @@ namespace SqlServer
         {
             var t = new List<Tok>();
             int i = 0, n = s.Length;
+            Func<int, char> at = k => k < n ? s[k] : '\0';
             while (i < n)
             {
                 char c = s[i];
                 int st = i;
-                if (char.IsWhiteSpace(c)) { i++; continue; }
-                if (c == '-' && i + 1 < n && s[i + 1] == '-') { while (i < n && s[i] != '\n') i++; continue; }
-                if (c == '/' && i + 1 < n && s[i + 1] == '*')
-                {
-                    int e = s.IndexOf("*/", i + 2, StringComparison.Ordinal);
-                    i = e < 0 ? n : e + 2;
-                    continue;
-                }
-                if (c == '[' || c == '"')
+                if (char.IsWhiteSpace(c)) i++;
+                else if (c == '-' && at(i + 1) == '-') while (i < n && s[i] != '\n') i++;
+                else if (c == '/' && at(i + 1) == '*') { int e = s.IndexOf("*/", i + 2, StringComparison.Ordinal); i = e < 0 ? n : e + 2; }
+                else if (c == '[' || c == '"')
                 {
                     char close = c == '[' ? ']' : '"';
                     var sb = new StringBuilder();
-                    for (i++; i < n; i++)
-                    {
-                        if (s[i] == close) { if (i + 1 < n && s[i + 1] == close) { sb.Append(close); i++; } else break; }
-                        else sb.Append(s[i]);
-                    }
+                    for (i++; i < n && (s[i] != close || at(i + 1) == close); i++) { sb.Append(s[i]); if (s[i] == close) i++; }
                     i++;
                     t.Add(new Tok(K.Quoted, sb.ToString()));
-                    continue;
                 }
-                if ((c == 'N' || c == 'n') && i + 1 < n && s[i + 1] == '\'') { i++; c = '\''; st = i; }
-                if (c == '\'')
+                else if (c == '\'' || ((c == 'N' || c == 'n') && at(i + 1) == '\''))
                 {
-                    for (i++; i < n; i++)
-                        if (s[i] == '\'') { if (i + 1 < n && s[i + 1] == '\'') i++; else break; }
-                    i++;
-                    t.Add(new Tok(K.Str, s.Substring(st, Math.Min(i, n) - st)));
-                    continue;
+                    if (c != '\'') st = ++i;
+                    for (i++; i < n && (s[i] != '\'' || at(i + 1) == '\''); i++) if (s[i] == '\'') i++;
+                    i = Math.Min(i + 1, n);
+                    t.Add(new Tok(K.Str, s.Substring(st, i - st)));
                 }
-                if (c == '0' && i + 1 < n && (s[i + 1] == 'x' || s[i + 1] == 'X'))
+                else if (c == '0' && (at(i + 1) == 'x' || at(i + 1) == 'X'))
                 {
                     for (i += 2; i < n && Uri.IsHexDigit(s[i]); i++) { }
                     t.Add(new Tok(K.Str, "x'" + s.Substring(st + 2, i - st - 2) + "'"));
-                    continue;
                 }
-                if (char.IsDigit(c) || (c == '.' && i + 1 < n && char.IsDigit(s[i + 1])))
+                else if (char.IsDigit(c) || (c == '.' && char.IsDigit(at(i + 1))))
                 {
                     while (i < n && (char.IsDigit(s[i]) || s[i] == '.')) i++;
-                    if (i < n && (s[i] == 'e' || s[i] == 'E')) { i++; if (i < n && (s[i] == '+' || s[i] == '-')) i++; while (i < n && char.IsDigit(s[i])) i++; }
+                    if (at(i) == 'e' || at(i) == 'E') { i++; if (at(i) == '+' || at(i) == '-') i++; while (char.IsDigit(at(i))) i++; }
                     t.Add(new Tok(K.Num, s.Substring(st, i - st)));
-                    continue;
                 }
-                if (char.IsLetter(c) || c == '_' || c == '@' || c == '#')
+                else if (char.IsLetter(c) || c == '_' || c == '@' || c == '#')
                 {
-                    i++;
-                    if (c == '@' && i < n && s[i] == '@') i++;
-                    while (i < n && (char.IsLetterOrDigit(s[i]) || s[i] == '_' || s[i] == '$' || s[i] == '#' || s[i] == '@')) i++;
+                    for (i++; i < n && (char.IsLetterOrDigit(s[i]) || "_$#@".IndexOf(s[i]) >= 0); i++) { }
                     var w = s.Substring(st, i - st);
-                    t.Add(c == '#' ? new Tok(K.Quoted, w) : c == '@' && !w.StartsWith("@@") ? new Tok(K.Param, w) : new Tok(K.Word, w));
-                    continue;
+                    t.Add(new Tok(c == '#' ? K.Quoted : c == '@' && !w.StartsWith("@@") ? K.Param : K.Word, w));
                 }
-                var two = i + 1 < n ? s.Substring(i, 2) : "";
-                if (two == "<=" || two == ">=" || two == "<>" || two == "!=" || two == "||") { t.Add(new Tok(K.Sym, two)); i += 2; continue; }
-                t.Add(new Tok(K.Sym, c.ToString()));
-                i++;
+                else
+                {
+                    var two = s.Substring(i, Math.Min(2, n - i));
+                    t.Add(new Tok(K.Sym, new[] { "<=", ">=", "<>", "!=", "||" }.Contains(two) ? two : c.ToString()));
+                    i += t[t.Count - 1].Text.Length;
+                }
             }
             return t;
         }
@@ -413,12 +399,7 @@ namespace SqlServer
                     Key(t, i + 1, out int end);
                     var name = t.GetRange(i + 1, end - i - 1);
                     t.RemoveRange(i, end - i);
-                    var head = new List<Tok> { new Tok(K.Word, "CREATE") };
-                    if (name[0].Text.StartsWith("#")) head.Add(new Tok(K.Word, "TEMP"));
-                    head.Add(new Tok(K.Word, "TABLE"));
-                    head.AddRange(name);
-                    head.Add(new Tok(K.Word, "AS"));
-                    t.InsertRange(0, head);
+                    t.InsertRange(0, Lex("CREATE " + (name[0].Text.StartsWith("#") ? "TEMP " : "") + "TABLE " + Join(name) + " AS"));
                     return;
                 }
             }
