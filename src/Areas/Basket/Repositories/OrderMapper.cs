@@ -49,6 +49,8 @@ namespace CustomerShop.Domain.Areas.Basket.Repositories
             Map(i => i.DecendingOrderLines).Ignore();
             Map(i => i.LastModified).ReadOnly();
             Map(i => i.ItemVATGroupCode);
+            Map(i => i.Item).Ignore();
+            AutoMap();
         }
     }
 }
