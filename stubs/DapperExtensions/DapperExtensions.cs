@@ -51,7 +51,8 @@ namespace DapperExtensions
 
             var columns = map.Properties.Where(p => !p.Ignored && !p.IsReadOnly).ToList();
             var sql = $"INSERT INTO {Table(map)} ({string.Join(", ", columns.Select(p => Quote(p.ColumnName)))}) VALUES ({string.Join(", ", columns.Select(p => "@" + p.Name))})";
-            connection.Execute(sql, list, transaction, commandTimeout);
+            foreach (var entity in list)
+                connection.Execute(sql, Parameters(columns, entity), transaction, commandTimeout);
         }
 
         /// <summary>
@@ -64,7 +65,7 @@ namespace DapperExtensions
             var keys = map.Properties.Where(p => p.KeyType != KeyType.NotAKey);
             var sql = $"UPDATE {Table(map)} SET {string.Join(", ", columns.Select(p => $"{Quote(p.ColumnName)} = @{p.Name}"))}" +
                       $" WHERE {string.Join(" AND ", keys.Select(p => $"({Quote(p.ColumnName)} = @{p.Name})"))}";
-            return connection.Execute(sql, entity, transaction, commandTimeout) > 0;
+            return connection.Execute(sql, Parameters(map.Properties.Where(p => !p.Ignored && !p.IsReadOnly), entity), transaction, commandTimeout) > 0;
         }
 
         /// <summary>
@@ -106,6 +107,18 @@ namespace DapperExtensions
         static string Table<T>(ClassMapper<T> map) where T : class
         {
             return string.IsNullOrEmpty(map.SchemaName) ? Quote(map.TableName) : $"{Quote(map.SchemaName)}.{Quote(map.TableName)}";
+        }
+
+        /// <summary>
+        /// The mapped values by property name; an entity that is itself a sequence (Order, OrderLine)
+        /// would be taken by Dapper as a list of parameter sets.
+        /// </summary>
+        static DynamicParameters Parameters(IEnumerable<PropertyMap> columns, object entity)
+        {
+            var parameters = new DynamicParameters();
+            foreach (var p in columns)
+                parameters.Add(p.Name, p.PropertyInfo.GetValue(entity));
+            return parameters;
         }
 
         static string Quote(string name)
