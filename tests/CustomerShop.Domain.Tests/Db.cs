@@ -1,4 +1,5 @@
 using System.Configuration;
+using System.Reflection;
 using System.Data.SqlClient;
 using Dapper;
 
@@ -17,6 +18,12 @@ namespace CustomerShop.Domain.Tests
             lock (Gate)
             {
                 if (_server != null) return;
+                // Mono's HttpRuntime (the web cache the library uses) swaps ConfigurationManager's
+                // source for the web one on first use, which outside ASP.NET loses App.config.
+                var configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
+                var appConfig = configSystem.GetValue(null);
+                System.Web.HttpRuntime.Cache.Remove("");
+                configSystem.SetValue(null, appConfig);
                 _server = new SqlServer.Server(new SqlServer.Database(SqlServer.Database.SchemaFiles()), 14333);
                 _server.Start();
             }
