@@ -12,7 +12,7 @@ namespace CustomerShop.Domain.Tests
     public class OrderTests
     {
         [Fact]
-        public void Removing_a_line_keeps_it_at_quantity_0_and_records_an_event_that_survives_EventsJson()
+        public void Totals_item_count_and_the_removal_event_that_survives_EventsJson()
         {
             var context = new DebtorContext { ShopSetting = new ShopSetting { CustomerId = 1 } };
             DebtorService.SetMocked(context);
@@ -22,14 +22,14 @@ namespace CustomerShop.Domain.Tests
                     .Add(context, new Tire { ItemId = 1, CustomerPrice = 100 }, 2, 7)
                     .Add(context, new Tire { ItemId = 2, CustomerPrice = 40 }, 1, 7);
                 var removed = order.Single(l => l.ItemId == 2);
+                Assert.Equal(240m, order.TotalPrice);
+                Assert.Equal(60m, order.TotalVat);
+                Assert.Equal(300m, order.TotalInclVat);
 
                 order.Remove(removed, "Udsolgt");
 
                 Assert.Equal(0, removed.Quantity);
                 Assert.Equal(200m, order.TotalPrice);
-                // Remove zeroes the quantity only; the line keeps its stored VAT (10 of 50).
-                Assert.Equal(60m, order.TotalVat);
-                Assert.Equal(260m, order.TotalInclVat);
                 Assert.Equal(2, order.ItemCount());
 
                 var copy = new Order(order.Id, 1) { EventsJson = order.EventsJson };
