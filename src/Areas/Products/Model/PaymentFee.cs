@@ -11,8 +11,16 @@ namespace CustomerShop.Domain.Areas.Products.Model
     /// <summary>
     /// Basket line for the payment fee. Its item id and text are fixed, whatever is stored.
     /// </summary>
-    public class PaymentFee : Item
+    public class PaymentFee : Item, IContextPriced
     {
+        /// <summary>
+        /// The fee is set from the order's chosen payment when it is added, so repricing keeps it.
+        /// </summary>
+        public bool UpdatePrice(Order order, DebtorContext context, IDictionary<OrderLine, Item> orderLineItems)
+        {
+            return false;
+        }
+
         /// <summary>
         /// Skips the profit calculation in Item, so the stored RetailPrice is used directly as the
         /// net price.

@@ -17,9 +17,6 @@ namespace CustomerShop.Domain.Areas.Products.Model {
         [Column, JsonProperty]
         public string TyreSize { get; set; }
 
-        [Column]
-        public string ManufacturerId { get; set; }
-
         [Column] public int TyreLoadIndex { get; set; }
 
         [Column]
