@@ -13,6 +13,7 @@ using CustomerShop.Domain.Areas.Upsale.Model;
 using CustomerShop.Domain.Areas.Upsale.Repositories;
 using CustomerShop.Domain.Areas.Upsale.Repositories.Queries;
 using CustomerShop.Domain.Model;
+using CustomerShop.Domain.Repositories;
 using CustomerShop.Domain.Repositories.Filters;
 using Xunit;
 
@@ -68,6 +69,10 @@ namespace CustomerShop.Domain.Tests
             Item(711021, 6, "ZQX Valve", "Valveco", null, 50);
             Item(711022, 8, "Mounting", "Shop", null, 100);
             Item(224684, 5, "TPMS", "Sensorco", null, null, sales: 400);
+            Db.Execute(@"insert into cs.TyreSizes ([Størrelse], Dækbredde, Dækprofil, Diameter, Diameter2, RulleOmkreds, MinAfvigelse, MaxAfvigelse, Bredde, BreddeMin, BreddeMax, LIStd, LIXL)
+                         values (@Size, @Width, @Profile, 'R16', 16, @Round, @Round - 40, @Round + 40, 7, 6, 7.5, '91', '94')",
+                new[] { new { Size = "207/55-16", Width = "207", Profile = "55", Round = 1900 }, new { Size = "215/50-16", Width = "215", Profile = "50", Round = 1910 },
+                        new { Size = "185/60-16", Width = "185", Profile = "60", Round = 1990 } });
             Db.Execute("insert into cs.Cars (CarId, Brand, Series, Model, Edition, PCD) values (@RimCar, 'Rimcar', 'A', 'A', 'Base', '5 x 112')", new { RimCar });
             Db.Execute("insert into inventory.CarItemCombinations (CarId, ItemId, IsFloatFixing) values (@RimCar, @ItemId, @Float)",
                 new[] { 711011, 711012, 711013, 711014, 711015, 711016, 711017 }.Select(id => new { RimCar, ItemId = id, Float = id == 711017 }));
@@ -136,6 +141,7 @@ namespace CustomerShop.Domain.Tests
             var bySizes = tires.BySizes(Shop, sizes);
             Assert.Equal(new[] { 711001 }, bySizes["207/55-16"].Select(t => t.ItemId));
             Assert.Equal(new[] { 711003 }, bySizes["227/45-17"].Select(t => t.ItemId));
+            Assert.Equal(new[] { "207/55-16", "215/50-16" }, new TireSpecificationRepository().Alternatives("207/55-16").Select(t => t.Størrelse));
         }
 
         [Fact]
