@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net.Mail;
 using System.Text;
@@ -79,7 +78,7 @@ namespace CustomerShop.Domain.Areas.OrderProcessor.Tasks
         private string Body(Order order, DebtorContext context)
         {
             var shop = context.ShopSetting;
-            var items = Items(order);
+            var items = Items(order, context);
             var body = new StringBuilder()
                 .AppendFormat("<p>{0}</p>", Encode(Introduction(order, shop)).Replace("\n", "<br />"))
                 .AppendFormat("<p>Ordrenummer: {0}<br />Bestilt: {1}</p>", order.NumericOrderId, (order.Accepted ?? order.Created).StyleDate())
@@ -106,22 +105,19 @@ namespace CustomerShop.Domain.Areas.OrderProcessor.Tasks
         }
 
         /// <summary>
-        /// ItemsByIdsQuery takes the shop's blacklist from the current request's customer id. A
-        /// service has no request, so the order's shop is set on one of its own while the items
-        /// are read.
+        /// ItemsByIdsQuery and the fixed items take the shop from the current request, which a
+        /// service has not, so the order's shop stands in for it while the items are read.
         /// </summary>
-        private IEnumerable<Item> Items(Order order)
+        private IEnumerable<Item> Items(Order order, DebtorContext context)
         {
-            var current = HttpContext.Current;
-            HttpContext.Current = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(TextWriter.Null));
+            DebtorService.SetMocked(context);
             try
             {
-                DebtorService.SetCurrent(order.CustomerId);
                 return itemRepository.Query(new ItemsByIdsQuery(order.CustomerId, order.DecendingOrderLines.Select(l => l.ItemId)));
             }
             finally
             {
-                HttpContext.Current = current;
+                DebtorService.SetMocked(null);
             }
         }
 
