@@ -1,5 +1,7 @@
 using System.Globalization;
 using System.IO;
+using CustomerShop.Domain.Areas.Debtor.Model;
+using CustomerShop.Domain.Areas.Localization.Extensions;
 using CustomerShop.Domain.Areas.Localization.Service;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -21,6 +23,15 @@ namespace CustomerShop.Domain.Tests
             Assert.Equal("Ny tekst", (string)generated["test"]["not_in_the_table"]["text"]);
 
             Assert.Equal("stilles i skuret", (string)JObject.Parse(service.Raw())["basket"]["deliveryinstruction_shed"]["text"]);
+        }
+
+        [Fact]
+        public void Money_marks_up_an_amount_for_the_page_and_for_mail()
+        {
+            var context = new DebtorContext { DebtorSetting = new DebtorSetting { Language = "da-DK" } };
+
+            Assert.Equal("<span class=currencySymbol>DKK</span>&nbsp;<span name=amount>1.234,50</span>", "1.234,50".Money(Compability.Html5, true, context).ToString());
+            Assert.Equal("<span style='font-size:10px'>DKK</span>1.234,50", "1.234,50".Money(Compability.Mail, false, context).ToString());
         }
     }
 }
