@@ -81,8 +81,7 @@ namespace CustomerShop.Domain.Tests
         public void The_shop_subdomain_resolves_the_shop_and_caches_its_context()
         {
             Shop(1003, "Hjulmanden", "hjulmanden");
-            // SetSubdomain is internal (the web shop's own call); setting HttpContext.Current instead
-            // breaks ConfigurationManager under Mono, so the request URL cannot be used here
+            // SetSubdomain is internal (the web shop's own call)
             var setSubdomain = typeof(DebtorService).GetMethod("SetSubdomain", BindingFlags.Static | BindingFlags.NonPublic);
             try
             {
@@ -101,5 +100,25 @@ namespace CustomerShop.Domain.Tests
                 setSubdomain.Invoke(null, new object[] { null });
             }
         }
-    }
+    
+        [Fact]
+        public void The_customer_set_for_the_request_is_cached_until_evicted()
+        {
+            Shop(1004, "Dækcentret", "daekcentret");
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.HttpRequest("", "http://ukendt.example/", ""), new System.Web.HttpResponse(System.IO.TextWriter.Null));
+            try
+            {
+                DebtorService.SetCurrent(1004);
+                Assert.Equal("Dækcentret", DebtorService.Instance.Context().ShopSetting.ShopName);
+                Db.Execute("update cs.[Customer Shop Settings] set [Shop Name] = 'Dækcentret Nord' where [Customer Id] = 1004");
+                Assert.Equal("Dækcentret", DebtorService.Instance.Context().ShopSetting.ShopName);
+                DebtorService.Evict(1004);
+                Assert.Equal("Dækcentret Nord", DebtorService.Instance.Context().ShopSetting.ShopName);
+            }
+            finally
+            {
+                System.Web.HttpContext.Current = null;
+            }
+        }
+}
 }
