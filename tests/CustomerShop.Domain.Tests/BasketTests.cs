@@ -25,7 +25,7 @@ namespace CustomerShop.Domain.Tests
         {
             Db.Execute("insert into cs.[Customer Shop Settings] ([Customer Id], [Shop Name], [PricesIncludeVAT], [Payment Fee], [Card Payment Gateway], [Card Payment Shop ID]) values (@CustomerId, 'Dækshop', 0, 0, 1, 'shop7200')", new { CustomerId });
             Db.Execute("insert into cs.DebtorSettings ([Customer Id], PricePerUnit) values (@CustomerId, 25)", new { CustomerId });
-            foreach (var item in new[] { new { ItemId = 720001, QtyOnStock = 40, IsRemnant = 0 }, new { ItemId = 720002, QtyOnStock = 2, IsRemnant = 1 }, new { ItemId = 720003, QtyOnStock = 9, IsRemnant = 0 } })
+            foreach (var item in new[] { new { ItemId = 720001, QtyOnStock = 40, IsRemnant = 0 }, new { ItemId = 720002, QtyOnStock = 2, IsRemnant = 1 }, new { ItemId = 720003, QtyOnStock = 9, IsRemnant = 0 }, new { ItemId = 720004, QtyOnStock = 9, IsRemnant = 0 } })
             {
                 Db.Execute("insert into cs.items (ItemId, ItemType, Text1, ManufacturerId, QtyOnStock, IsRemnant) values (@ItemId, 4, 'Sommerdæk', 'MI', @QtyOnStock, @IsRemnant)", item);
                 Db.Execute("insert into price.ItemPrices (CustomerId, ItemId, CustomerPrice) values (@CustomerId, @ItemId, 500)", new { CustomerId, item.ItemId });
@@ -85,18 +85,18 @@ namespace CustomerShop.Domain.Tests
         }
 
         [Fact]
-        public void Validation_removes_a_line_whose_item_is_gone_and_flags_remnants_beyond_stock()
+        public void Validation_removes_every_line_whose_item_is_gone_and_flags_remnants_beyond_stock()
         {
-            var order = BasketWith(Tuple.Create(720002, 3), Tuple.Create(720003, 1));
-            Db.Execute("delete from cs.items where ItemId = 720003");
+            var order = BasketWith(Tuple.Create(720002, 3), Tuple.Create(720003, 1), Tuple.Create(720004, 2));
+            Db.Execute("delete from cs.items where ItemId in (720003, 720004)");
 
             var validator = new BasketValidator(logWarnings: false);
             var stored = validator.ValidateNew(DebtorService.Instance.Context(), order);
 
             Assert.NotSame(order, stored);
             Assert.Equal(0, stored.Single(l => l.ItemId == 720003).Quantity);
-            var removed = Assert.IsType<OrderLineRemovedEvent>(Assert.Single(stored.Events));
-            Assert.Equal(720003, removed.ItemId);
+            Assert.Equal(0, stored.Single(l => l.ItemId == 720004).Quantity);
+            Assert.Equal(new[] { 720003, 720004 }, stored.Events.Cast<OrderLineRemovedEvent>().Select(e => e.ItemId).OrderBy(i => i));
 
             var items = new ItemRepository().Query(new ItemsByIdsQuery(CustomerId, new[] { 720002 }));
             Assert.False(validator.Validate(stored, items, out var errors));

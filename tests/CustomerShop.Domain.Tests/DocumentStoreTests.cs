@@ -29,11 +29,15 @@ namespace CustomerShop.Domain.Tests
             var oldLogoId = files.Single(f => f.FileType == FileType.Logo).Id;
             Assert.Equal(terms, repository.GetFile(termsId).Data);
 
-            var newLogo = new byte[] { 137, 80, 78, 71, 4, 5 };
-            repository.UpdateFile(new DebtorFile { CustomerId = 1901, FileType = FileType.Logo, Format = FileFormat.Png, Data = newLogo });
+            var newLogo = new byte[] { 255, 216, 255, 224, 4, 5 };
+            var replaced = repository.UpdateFile(new DebtorFile { CustomerId = 1901, FileType = FileType.Logo, Format = FileFormat.Jpg, Data = newLogo });
             Assert.Equal(2, repository.GetFiles(1901).Count);
             Assert.Null(repository.GetFile(oldLogoId));
-            Assert.Equal(newLogo, repository.GetFromCustomerId(1901, FileType.Logo).Data);
+            Assert.Equal("image/jpeg", replaced.ContentType);
+            Assert.Equal(FileFormat.Jpg, repository.GetFile(replaced.FileId).Format);
+            var readBack = repository.GetFromCustomerId(1901, FileType.Logo);
+            Assert.Equal(newLogo, readBack.Data);
+            Assert.Equal(FileFormat.Jpg, readBack.Format);
 
             repository.Delete(termsId);
             Assert.Equal(FileType.Logo, repository.GetFiles(1901).Single().FileType);

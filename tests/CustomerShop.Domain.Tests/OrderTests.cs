@@ -12,15 +12,16 @@ namespace CustomerShop.Domain.Tests
     public class OrderTests
     {
         [Fact]
-        public void Totals_item_count_and_the_removal_event_that_survives_EventsJson()
+        public void Totals_after_a_merge_and_a_removal_item_count_and_the_removal_event_that_survives_EventsJson()
         {
             var context = new DebtorContext { ShopSetting = new ShopSetting { CustomerId = 1 } };
             DebtorService.SetMocked(context);
             try
             {
                 var order = new Order(Guid.NewGuid(), 1)
-                    .Add(context, new Tire { ItemId = 1, CustomerPrice = 100 }, 2, 7)
-                    .Add(context, new Tire { ItemId = 2, CustomerPrice = 40 }, 1, 7);
+                    .Add(context, new Tire { ItemId = 1, CustomerPrice = 100 }, 1, 7)
+                    .Add(context, new Tire { ItemId = 2, CustomerPrice = 40 }, 1, 7)
+                    .Add(context, new Tire { ItemId = 1, CustomerPrice = 100 }, 1, 7);
                 var removed = order.Single(l => l.ItemId == 2);
                 Assert.Equal(240m, order.TotalPrice);
                 Assert.Equal(60m, order.TotalVat);
@@ -30,6 +31,8 @@ namespace CustomerShop.Domain.Tests
 
                 Assert.Equal(0, removed.Quantity);
                 Assert.Equal(200m, order.TotalPrice);
+                Assert.Equal(50m, order.TotalVat);
+                Assert.Equal(250m, order.TotalInclVat);
                 Assert.Equal(2, order.ItemCount());
 
                 var copy = new Order(order.Id, 1) { EventsJson = order.EventsJson };

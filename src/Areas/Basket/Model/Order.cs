@@ -178,7 +178,7 @@ namespace CustomerShop.Domain.Areas.Basket.Model {
                 current = orderLines.SingleOrDefault(o => o.ItemId == item.ItemId && o.CarId == carId);
 
             if (current != null)
-                current.Quantity += quantity;
+                current.UpdateItemAndPrice(context, item, current.Quantity += quantity, this);
             else
                 orderLines.Add(new OrderLine(context, Id, default(Guid?), item, this, quantity, carId));
 
@@ -400,8 +400,9 @@ namespace CustomerShop.Domain.Areas.Basket.Model {
             if(foundDirectOrderLine != null) {
                 removed = true;
                 // A direct line is zeroed in place, not taken out of the list, so it stays in the
-                // enumeration with a quantity of 0.
+                // enumeration with a quantity and totals of 0.
                 foundDirectOrderLine.Quantity = 0;
+                foundDirectOrderLine.LineTotalExclVAT = foundDirectOrderLine.LineTotalVAT = foundDirectOrderLine.LineTotalInclVAT = 0;
             }
 
             foreach(OrderLine orderLineInOrder in orderLines)

@@ -287,8 +287,8 @@ namespace CustomerShop.Domain.Areas.Basket.Model
 		}
 		
 		/// <summary>
-		/// Removal is soft: the matching line's quantity is set to 0 and the line stays in the
-		/// tree. The search goes by Id and covers all descendants.
+		/// Removal is soft: the matching line's quantity and totals are set to 0 and the line stays
+		/// in the tree. The search goes by Id and covers all descendants.
 		/// </summary>
 		public bool Remove(OrderLine orderLine)
 		{
@@ -296,6 +296,7 @@ namespace CustomerShop.Domain.Areas.Basket.Model
 			if(l != null)
 			{
 				l.Quantity = 0;
+				l.LineTotalExclVAT = l.LineTotalVAT = l.LineTotalInclVAT = 0;
 				return true;
 			}
 

@@ -49,9 +49,7 @@ namespace CustomerShop.Domain.Areas.Basket.Services
                 foreach (var orderLine in order.DecendingOrderLines)
                 {
                     var item = items.FirstOrDefault(i => i.ItemId == orderLine.ItemId);
-                    // Because || short-circuits, once any verifier reports a change, Process is no
-                    // longer called for the remaining lines or verifiers.
-                    orderChanges = orderChanges || v.Process(context, order, orderLine, item);
+                    orderChanges = v.Process(context, order, orderLine, item) || orderChanges;
                 }
             }
 

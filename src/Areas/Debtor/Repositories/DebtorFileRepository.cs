@@ -97,6 +97,8 @@ namespace CustomerShop.Domain.Areas.Debtor.Repositories
                 // The record is reused when one exists, so each customer keeps at most one record
                 // per file type through this method.
                 doc.FileId = objectId.Id.ToString();
+                doc.Format = file.Format;
+                doc.ContentType = file.ContentType();
                 doc.Active = true;
                 _coll.Update(doc);
                 retval = doc;
