@@ -226,7 +226,16 @@ namespace SqlServer
 
         SqliteCommand Command(List<Tok> t, Dictionary<string, object> vars)
         {
-            var cmd = new SqliteCommand(TSql.Join(t), db.Connection);
+            // SQL Server compares a character column with a number as numbers; a CAST gives the number
+            // the numeric affinity that makes SQLite do the same
+            string Sql(Tok x, int i)
+            {
+                var n = x.Kind == K.Param && vars.TryGetValue(x.Lower, out var v) ? v : null;
+                var compared = x.Kind == K.Num && new[] { i - 1, i + 1 }.Any(j => j >= 0 && j < t.Count && t[j].Kind == K.Sym && "= <> != < > <= >=".Split(' ').Contains(t[j].Text));
+                return n is long || (compared && x.Text.IndexOfAny(new[] { '.', 'e', 'E' }) < 0) ? "CAST(" + x.Sql + " AS INTEGER)"
+                    : n is double || compared ? "CAST(" + x.Sql + " AS REAL)" : x.Sql;
+            }
+            var cmd = new SqliteCommand(string.Join(" ", t.Select(Sql)), db.Connection);
             // a parameter the client did not send reads as NULL
             foreach (var name in t.Where(x => x.Kind == K.Param).Select(x => x.Lower).Distinct())
                 cmd.Parameters.AddWithValue(name, vars.TryGetValue(name, out var v) ? v : DBNull.Value);

@@ -21,7 +21,7 @@ namespace CustomerShop.Domain.Tests
         [Fact]
         public async Task Customer_information_contacts_sales_and_visits_are_read_for_the_crm()
         {
-            Db.Execute("insert into dbo.[EW$Debitor] (Nummer, [Customer Id], Navn, Adresse, Postnr, [By], Telefon, [Sælgerkode], ChartMonthAmount, Latitude, Longitude) values ('D2101', 2101, 'Hjul A/S', 'Vej 1', '5200', 'Odense V', '12345678', 'S2101', 9000, 55.4, 10.4), ('D2102', 2102, 'Fælge ApS', 'Vej 2', '8000', 'Aarhus', '87654321', 'S2101', 100, 56.1, 10.2)", null, Nav);
+            Db.Execute("insert into dbo.[EW$Debitor] (Nummer, [Customer Id], Navn, Adresse, Postnr, [By], Telefon, [Sælgerkode], ChartMonthAmount, Latitude, Longitude) values ('D2101', 2101, 'Hjul A/S', 'Vej 1', '5200', 'Odense V', '12345678', 'S2101', 9000, 55.4, 10.4), ('D2102', 2102, 'Fælge ApS', 'Vej 2', '8000', 'Aarhus', '87654321', 'S2101', 100, 56.1, 10.2), ('D2103', 2103, 'Dæk ApS', 'Vej 3', '0155', 'København', '11223344', 'S2103', 0, 55.7, 12.6), ('D2104', 2104, 'Hjul ApS', 'Vej 4', '6000', 'Kolding', '44332211', 'S2103', 0, 55.5, 9.5)", null, Nav);
             Db.Execute("insert into dbo.Lds_Debtor_BI_Totals (DebtorNo, PY, CYTD, PYTD, [4_CYTD], [8_PY_PCS]) values ('D2101', 120000, 40000, 35000, 25000, 12)", null, Nav);
             Db.Execute("insert into dbo.[EW$Kontakt] ([No_], Navn, Fornavn, Stilling, [E-mail]) values ('K2101', 'Anna Hansen', 'Anna', 'Indkøber', 'anna@hjul.dk')", null, Nav);
             Db.Execute("insert into dbo.[EW$Kontaktrelation] ([Kontaktnr_], Nummer, [Sammenkæd med tabel]) values ('K2101', 'D2101', 1)", null, Nav);
@@ -41,6 +41,8 @@ namespace CustomerShop.Domain.Tests
             Assert.Equal(40000m, new NavSalesRepository().GetCustomerSalesStat("D2101").CurrentYearToDate);
             Assert.Equal("Anna Hansen", new ContactPersonRepository().ContactListByCustomer("D2101").Single().ContactFullName);
             Assert.Equal(new[] { "D2101" }, new CrmCustomerRepository().ByPostalAndSales(5000, 5999, 0, 0, "S2101").Select(c => c.CustomerNo));
+            // Postal codes are compared as numbers: '0155' lies within 100-999, '6000' does not.
+            Assert.Equal(new[] { "D2103" }, new CrmCustomerRepository().ByPostalAndSales(100, 999, 0, 0, "S2103").Select(c => c.CustomerNo));
             Assert.Equal(new[] { "v2" }, new NavVisitRepository().GetAllFromLineId(210102).Where(v => v.CustomerNo == "D2101").Select(v => v.Id));
             Assert.Equal(VisitTypes.Scheduled, new NavVisitRepository().GetAll().First(v => v.Id == "v1").VisitType);
 
