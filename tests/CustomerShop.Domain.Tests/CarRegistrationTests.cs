@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Text;
 using CustomerShop.Domain.Areas.CarRegistrationLookup.Model;
 using CustomerShop.Domain.Areas.CarRegistrationLookup.Repositories;
 using CustomerShop.Domain.Areas.CarRegistrationLookup.Services;
@@ -12,7 +10,7 @@ using Xunit;
 
 namespace CustomerShop.Domain.Tests
 {
-    /// <summary>Jobs 11 and 12 on cars and registrations the tests store; the register web sites are never called.</summary>
+    /// <summary>Jobs 11 and 12 on cars and registrations the tests store; the register web sites are the stand-in on 127.0.0.1:14380.</summary>
     public class CarRegistrationTests
     {
         static bool seeded;
@@ -22,6 +20,9 @@ namespace CustomerShop.Domain.Tests
             Db.Start();
             if (seeded) return;
             seeded = true;
+            var vehicles = Path.GetTempFileName();
+            File.WriteAllLines(vehicles, new[] { "RG11170; 2012; 01-02-2010; Regcar, Alpha, 1,6 5d; e013-5; e1*2001/116*0123*05; 77", "RG11171;;;;;;; RG11170" });
+            new VehicleRegister.Server(14380, vehicles).Start();
             // Matched by type approval number.
             Car(71160, "Regcar", "Alpha", "1,6 5d", "A", "5 x 112", 1980, 1985, "77kw", "e13", 5);
             // Betacar Beta: the 2,0 TDI editions share one edition group with two bolt patterns.
@@ -75,36 +76,28 @@ namespace CustomerShop.Domain.Tests
         }
 
         [Fact]
-        public void Job11_register_pages_are_read_into_the_registration()
+        public void Job11_lookup_reads_the_register_through_the_stand_in_and_follows_a_replacement_plate()
         {
-            CarRegistration.TryParseRegistrationNumber("XY11111", out var registration);
-            var tab0 = "<html><body>" + Row("Model-år:", "2012") + Row("Første registreringsdato:", "01-02-2010") +
-                       Row("Mærke, Model, Variant:", "VOLKSWAGEN, GOLF, 1,6 TDI 5d") + Row("Typeanmeldelses-/Typegodkendelsesnr.:", "E013-5") +
-                       Row("EF-Type-godkendelsenr.:", "e1*2001/116*0123*05") + "</body></html>";
-            var tab1 = "<html><body>" + Row("Største effekt:", "77.00") + "</body></html>";
+            var service = new CarRegistrationService();
 
-            Parse("ParseStreamTab0", tab0, registration);
-            Parse("ParseStreamTab1", tab1, registration);
+            var read = service.Lookup("RG11170");
+            Assert.Equal(71160, read.Car);
+            Assert.Equal("Regcar", read.Brand);
+            var stored = new CarRegistrationRepository()["rg11170"];
+            Assert.Equal(71160, stored.Car);
+            Assert.Equal(new DateTime(2012, 1, 1), stored.ModelYear);
+            Assert.Equal(new DateTime(2010, 2, 1), stored.InitialRegistration);
+            Assert.Equal("Regcar, Alpha, 1,6 5d", stored.Description);
+            Assert.Equal("e13", stored.TypeApprovalNumber);
+            Assert.Equal(5, stored.TypeApprovalSubNumber);
+            Assert.Equal("e1*2001/116*0123*05", stored.EFTypeApprovalNumber);
+            Assert.Equal(77, stored.EngineSize);
+            Assert.Contains("Regcar, Alpha, 1,6 5d", stored.RawResponse);
+            Assert.Contains("77", stored.RawResponseTab1);
 
-            Assert.Equal(tab0, registration.RawResponse);
-            Assert.Equal(tab1, registration.RawResponseTab1);
-            Assert.Equal(new DateTime(2012, 1, 1), registration.ModelYear);
-            Assert.Equal(new DateTime(2010, 2, 1), registration.InitialRegistration);
-            Assert.Equal("VOLKSWAGEN, GOLF, 1,6 TDI 5d", registration.Description);
-            Assert.Equal("E13", registration.TypeApprovalNumber);
-            Assert.Equal(5, registration.TypeApprovalSubNumber);
-            Assert.Equal("e1*2001/116*0123*05", registration.EFTypeApprovalNumber);
-            Assert.Equal(77, registration.EngineSize);
-            Assert.Empty(registration.Errors);
-        }
-
-        static string Row(string label, string value) => $"<div><div><label>{label}</label><span>{value}</span></div></div>";
-
-        // The register pages are parsed by internal methods; the web shop reaches them only through the register.
-        static void Parse(string method, string html, CarRegistration registration)
-        {
-            using (var stream = new MemoryStream(Encoding.UTF8.GetBytes(html)))
-                typeof(CarRegistrationService).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { stream, registration });
+            var replaced = service.Lookup("RG11171");
+            Assert.Equal("rg11170", replaced.RegistrationNumber);
+            Assert.Equal(71160, replaced.Car);
         }
 
         [Fact]

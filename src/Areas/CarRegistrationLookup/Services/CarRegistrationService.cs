@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -44,9 +45,11 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
 
         private readonly CarRegistrationRepository carRegistrationRepository = new CarRegistrationRepository();
 
+        private static readonly Uri RegisterUrl = new Uri(ConfigurationManager.AppSettings["CarRegister-Url"] ?? "https://motorregister.skat.dk");
+
         private static readonly Uri InitialUrl =
-            new Uri(
-                "https://motorregister.skat.dk/dmr-front/appmanager/skat/dmr?_nfpb=true&_nfpb=true&_pageLabel=vis_koeretoej_side&_nfls=false");
+            new Uri(RegisterUrl,
+                "/dmr-front/appmanager/skat/dmr?_nfpb=true&_nfpb=true&_pageLabel=vis_koeretoej_side&_nfls=false");
 
         /// <summary>
         /// If true, a stored registration that already has a matched car is returned without a new lookup.
@@ -417,8 +420,8 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
 
             // The search is posted with the same cookie container as the token request, so the
             // session carries over.
-            var request = CreateRequest(cookieContainer, new Uri(
-                "https://motorregister.skat.dk/dmr-front/appmanager/skat/dmr?_nfpb=true&_windowLabel=kerne_vis_koeretoej&kerne_vis_koeretoej_actionOverride=%2Fdk%2Fskat%2Fdmr%2Ffront%2Fportlets%2Fkoeretoej%2Fnested%2FfremsoegKoeretoej%2Fsearch&_pageLabel=vis_koeretoej_side"),
+            var request = CreateRequest(cookieContainer, new Uri(RegisterUrl,
+                "/dmr-front/appmanager/skat/dmr?_nfpb=true&_windowLabel=kerne_vis_koeretoej&kerne_vis_koeretoej_actionOverride=%2Fdk%2Fskat%2Fdmr%2Ffront%2Fportlets%2Fkoeretoej%2Fnested%2FfremsoegKoeretoej%2Fsearch&_pageLabel=vis_koeretoej_side"),
                 "post");
 
             using (var writer = new StreamWriter(request.GetRequestStream()))
@@ -460,8 +463,8 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
 
             // Selects tab 1 of the vehicle view; this relies on the search just posted in the same
             // session.
-            request = CreateRequest(cookieContainer, new Uri(
-                "https://motorregister.skat.dk/dmr-front/appmanager/skat/dmr?_nfpb=true&_windowLabel=kerne_vis_koeretoej&kerne_vis_koeretoej_actionOverride=%2Fdk%2Fskat%2Fdmr%2Ffront%2Fportlets%2Fkoeretoej%2Fnested%2FvisKoeretoej%2FselectTab&kerne_vis_koeretoejdmr_tabset_tab=1&_pageLabel=vis_koeretoej_side"));
+            request = CreateRequest(cookieContainer, new Uri(RegisterUrl,
+                "/dmr-front/appmanager/skat/dmr?_nfpb=true&_windowLabel=kerne_vis_koeretoej&kerne_vis_koeretoej_actionOverride=%2Fdk%2Fskat%2Fdmr%2Ffront%2Fportlets%2Fkoeretoej%2Fnested%2FvisKoeretoej%2FselectTab&kerne_vis_koeretoejdmr_tabset_tab=1&_pageLabel=vis_koeretoej_side"));
 
             try
             {
@@ -547,7 +550,7 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
         /// </summary>
         public static string GetReplacement(string registrationNumber)
         {
-            var baseUrl = "http://www.nummerplade.net";
+            var baseUrl = ConfigurationManager.AppSettings["PlateReplacement-Url"] ?? "http://www.nummerplade.net";
             var baseUri = new Uri(baseUrl);
 
             var sessionKey = Guid.NewGuid().ToString("N");
