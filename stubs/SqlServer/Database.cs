@@ -224,16 +224,20 @@ namespace SqlServer
             using (var cmd = new SqliteCommand(sql, db.Connection)) cmd.ExecuteNonQuery();
         }
 
+        static readonly HashSet<string> Comparisons = new HashSet<string> { "=", "<>", "!=", "<", ">", "<=", ">=" };
+
         SqliteCommand Command(List<Tok> t, Dictionary<string, object> vars)
         {
             // SQL Server compares a character column with a number as numbers; a CAST gives the number
             // the numeric affinity that makes SQLite do the same
+            bool Compares(int j) => j >= 0 && j < t.Count && t[j].Kind == K.Sym && Comparisons.Contains(t[j].Text);
             string Sql(Tok x, int i)
             {
-                var n = x.Kind == K.Param && vars.TryGetValue(x.Lower, out var v) ? v : null;
-                var compared = x.Kind == K.Num && new[] { i - 1, i + 1 }.Any(j => j >= 0 && j < t.Count && t[j].Kind == K.Sym && "= <> != < > <= >=".Split(' ').Contains(t[j].Text));
-                return n is long || (compared && x.Text.IndexOfAny(new[] { '.', 'e', 'E' }) < 0) ? "CAST(" + x.Sql + " AS INTEGER)"
-                    : n is double || compared ? "CAST(" + x.Sql + " AS REAL)" : x.Sql;
+                var value = x.Kind == K.Param && vars.TryGetValue(x.Lower, out var v) ? v : null;
+                var comparedLiteral = x.Kind == K.Num && (Compares(i - 1) || Compares(i + 1));
+                if (value is long || comparedLiteral && x.Text.IndexOfAny(new[] { '.', 'e', 'E' }) < 0)
+                    return "CAST(" + x.Sql + " AS INTEGER)";
+                return value is double || comparedLiteral ? "CAST(" + x.Sql + " AS REAL)" : x.Sql;
             }
             var cmd = new SqliteCommand(string.Join(" ", t.Select(Sql)), db.Connection);
             // a parameter the client did not send reads as NULL
