@@ -23,8 +23,14 @@ namespace VehicleRegister
         private const string RegisterPath = "/dmr-front/appmanager/skat/dmr";
         private readonly HttpListener _listener = new HttpListener();
         private readonly Dictionary<string, string[]> _vehicles;
-        // session id (cookie) -> form token and the plate last searched
-        private readonly ConcurrentDictionary<string, string[]> _sessions = new ConcurrentDictionary<string, string[]>();
+        private readonly ConcurrentDictionary<string, Session> _sessions = new ConcurrentDictionary<string, Session>();
+
+        /// <summary>One browser session, by its cookie: the form token it was given and the plate it last searched.</summary>
+        private sealed class Session
+        {
+            public string FormToken;
+            public string Plate;
+        }
 
         public Server(int port, string dataFile)
         {
@@ -59,7 +65,7 @@ namespace VehicleRegister
             var response = context.Response;
             var status = 200;
             string body;
-            string[] session = null;
+            Session session = null;
             var sessionId = request.Cookies["JSESSIONID"]?.Value;
             if (sessionId != null) _sessions.TryGetValue(sessionId, out session);
 
@@ -76,27 +82,27 @@ namespace VehicleRegister
             else if (request.HttpMethod == "POST")
             {
                 var form = Form(new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd());
-                if (session == null || !form.TryGetValue("dmrFormToken", out var token) || token != session[0])
+                if (session == null || !form.TryGetValue("dmrFormToken", out var token) || token != session.FormToken)
                 {
                     status = 403;
                     body = "";
                 }
                 else
                 {
-                    form.TryGetValue("kerne_vis_koeretoej{actionForm.soegeord}", out session[1]);
-                    body = VehiclePage(Known(session[1]));
+                    form.TryGetValue("kerne_vis_koeretoej{actionForm.soegeord}", out session.Plate);
+                    body = VehiclePage(Known(session.Plate));
                 }
             }
             else if (request.QueryString["kerne_vis_koeretoejdmr_tabset_tab"] == "1")
             {
-                var vehicle = session == null ? null : Known(session[1]);
+                var vehicle = Known(session?.Plate);
                 body = Page(vehicle == null ? NotFound() : Row("Største effekt i kW", vehicle[6]));
             }
             else
             {
                 sessionId = Guid.NewGuid().ToString("N");
                 var formToken = Guid.NewGuid().ToString("N");
-                _sessions[sessionId] = new[] { formToken, null };
+                _sessions[sessionId] = new Session { FormToken = formToken };
                 response.AddHeader("Set-Cookie", $"JSESSIONID={sessionId}; Path=/");
                 body = Page($"<form method=\"post\" action=\"{RegisterPath}\"><input type=\"hidden\" name=\"dmrFormToken\" value=\"{formToken}\">" +
                             "<label>Registreringsnummer</label><input name=\"kerne_vis_koeretoej{actionForm.soegeord}\"></form>");
@@ -110,12 +116,19 @@ namespace VehicleRegister
             response.Close();
         }
 
-        private string[] Known(string plate) =>
-            plate != null && _vehicles.TryGetValue(plate.Trim(), out var vehicle) && vehicle[3].Length > 0 ? vehicle : null;
+        private string[] Vehicle(string plate) =>
+            plate != null && _vehicles.TryGetValue(plate.Trim(), out var vehicle) ? vehicle : null;
+
+        // The register knows a vehicle whose line has a make/model text.
+        private string[] Known(string plate)
+        {
+            var vehicle = Vehicle(plate);
+            return vehicle?[3].Length > 0 ? vehicle : null;
+        }
 
         private string Replacement(string plate)
         {
-            var replacement = plate != null && _vehicles.TryGetValue(plate.Trim(), out var vehicle) ? vehicle[7] : "";
+            var replacement = Vehicle(plate)?[7] ?? "";
             return replacement.Length == 0
                 ? "{\"status\":[]}"
                 : "{\"status\":[{\"status_code\":3,\"status_msg\":\"Ny plade\",\"status_title\":\"<a href=\\\"/?regnr=" + replacement + "\\\">" + replacement + "</a>\"}]}";
