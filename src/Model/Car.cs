@@ -62,9 +62,9 @@ namespace CustomerShop.Domain.Model
 
         public IEnumerable<int> RimSizes()
         {
-            // Only gives a range when the maximum is strictly above the minimum; equal bounds such
-            // as 16 and 16 give an empty list, not {16}.
-            if (RimSizeMax.HasValue && RimSizeMin.HasValue && RimSizeMax.Value > RimSizeMin.Value)
+            // Equal bounds such as 16 and 16 give {16}; a maximum below the minimum gives an empty
+            // list.
+            if (RimSizeMax.HasValue && RimSizeMin.HasValue && RimSizeMax.Value >= RimSizeMin.Value)
                 return Enumerable.Range(RimSizeMin.Value, RimSizeMax.Value - RimSizeMin.Value + 1);
             
             return Enumerable.Empty<int>();

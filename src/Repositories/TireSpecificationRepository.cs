@@ -38,8 +38,8 @@ namespace CustomerShop.Domain.Repositories
                 // twice.
                 recommendedSizes = recommendedSizes.Except(alternatives.Select(a => a.Størrelse.Split(' ')[0]));
                 // A recommended size missing from the table comes back from GetBySize as null and
-                // is added as a null entry.
-                alternatives = alternatives.Concat(recommendedSizes.Select(this.GetBySize)).ToList();
+                // is left out.
+                alternatives = alternatives.Concat(recommendedSizes.Select(this.GetBySize).Where(t => t != null)).ToList();
             }
 
             if (rim != null)

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using CustomerShop.Domain.Model;
 using CustomerShop.Domain.Queries;
 using CustomerShop.Domain.Repositories;
 using CustomerShop.Domain.Repositories.Queries;
@@ -48,9 +49,11 @@ namespace CustomerShop.Domain.Tests
                 Assert.Equal("1.6 Comfort", cars[0].ShortEdition);
                 Assert.Equal(new[] { "195/65-15", "205/55-16", "225/45-17" }, cars[0].RecommendedTyreSizes);
                 Assert.Equal(15, cars[0].DefaultSize);
+                Assert.Equal(new[] { 16 }, new Car { RimSizeMin = 16, RimSizeMax = 16 }.RimSizes());
 
                 var editions = repository.Query(new AllEditionsQuery("Zeta", "Al", 0) { Year = 2012 }).ToList();
                 Assert.Equal(new[] { "1.6", "2.0" }, editions.Select(e => e.EditionAggregated));
+                Assert.Equal(new[] { "2.0 TDI" }, repository.Query(new AllEditionsQuery("Zeta", "Al", 2016)).Select(e => e.EditionAggregated));
                 Assert.Equal("(5x112.0, ET45, Bolt, Ø 57.10)", editions[0].Riminfo);
                 Assert.Equal("Bolt 12x1.25-17", editions[0].FittingDescription);
                 Assert.Equal(new[] { 1051, 1051 }, repository.Query(new EditionsQuery("Zeta", "Alpha", "2.0", null)).Select(e => e.CarId));

@@ -1,10 +1,13 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using CustomerShop.Domain.Areas.Basket.Model;
 using CustomerShop.Domain.Areas.Basket.Services;
+using CustomerShop.Domain.Areas.Basket.ViewModel;
 using CustomerShop.Domain.Areas.Debtor.Services;
 using CustomerShop.Domain.Areas.Delivery.Model;
 using CustomerShop.Domain.Areas.Delivery.Services;
+using CustomerShop.Domain.Areas.Setup;
 using CustomerShop.Domain.Areas.VAT.Models;
 using CustomerShop.Domain.Utilities;
 using Xunit;
@@ -47,11 +50,19 @@ namespace CustomerShop.Domain.Tests
             Db.Execute("insert into cs.[Customer Shop Settings] ([Customer Id], [Shop Active], [Shop Name], [Address], [City], [ZipCode]) values (1503, 1, 'Fælgen', 'Havnen 2', 'Marstal', '5960')");
             var context = DebtorService.Instance.Context(1503);
             var addresses = new DeliveryAddresses();
+            Assert.Null(addresses[Guid.NewGuid()].Name);
             Assert.True(addresses.EnsureInitialized(context));
             Assert.False(addresses.EnsureInitialized(context));
             var own = addresses.Addresses.Single();
             Assert.Equal(1503.HashGuid(), own.Item1);
             Assert.Equal(new[] { "Fælgen", "Havnen 2", "Marstal", "5960" }, new[] { own.Item2.Name, own.Item2.Address1, own.Item2.City, own.Item2.Zipcode });
+
+            // A workshop shipment to the saved address takes that address, not the typed one.
+            new SetupManager().Set(addresses, 1503);
+            var order = new Order(Guid.NewGuid(), 1503);
+            new DeliveryUI { Shipment = ShipmentType.Workshop, DeliveryAddressId = own.Item1, DeliveryAddress = "Skrevet 9" }.MapToOrder(order);
+            Assert.True(order.ShipToDealer);
+            Assert.Equal("Havnen 2", order.DeliveryAddress);
         }
     }
 }

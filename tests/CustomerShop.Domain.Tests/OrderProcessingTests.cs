@@ -3,9 +3,13 @@ using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Net.Configuration;
+using System.Net.Mail;
+using System.Threading;
+using System.Threading.Tasks;
 using CustomerShop.Domain.Areas.Basket.Model;
 using CustomerShop.Domain.Areas.Basket.Repositories;
 using CustomerShop.Domain.Areas.OrderProcessor;
+using CustomerShop.Domain.Tasks;
 using Xunit;
 
 namespace CustomerShop.Domain.Tests
@@ -54,9 +58,44 @@ namespace CustomerShop.Domain.Tests
             Assert.Equal(3, Directory.GetFiles(pickup, "*.eml").Select(File.ReadAllText).Count(m => To(m).Contains("@job23.example.dk")));
         }
 
-        static Guid Save(int number, OrderStatus status, string email)
+        [Fact]
+        public async Task A_run_started_while_another_is_still_mailing_mails_no_order_twice()
         {
-            var order = new Order(Guid.NewGuid(), CustomerId)
+            Db.Execute("insert into cs.[Customer Shop Settings] ([Customer Id], [Shop Name], [Contact Email]) values (23002, 'Hjulhuset', 'kontakt@job25.example.dk')");
+            Save(230201, OrderStatus.CustomerApproved, "cia@job25.example.dk", 23002);
+            var mail = new HeldMail();
+            var service = new OrderProcessingService(null, mail, false);
+
+            var first = Task.Run(() => service.Process());
+            Assert.True(mail.Entered.Wait(TimeSpan.FromSeconds(30)));
+            service.Process();
+            mail.Release.Set();
+            await first;
+
+            Assert.Equal(1, mail.Sent);
+        }
+
+        /// <summary>Counts the mails to job25's customer and holds the first until released.</summary>
+        class HeldMail : DomainTask<MailMessage>
+        {
+            public readonly ManualResetEventSlim Entered = new ManualResetEventSlim(), Release = new ManualResetEventSlim();
+            public int Sent;
+
+            public override void Execute(MailMessage message)
+            {
+                if (!message.To.ToString().Contains("@job25.example.dk"))
+                    return;
+                if (Interlocked.Increment(ref Sent) == 1)
+                {
+                    Entered.Set();
+                    Release.Wait();
+                }
+            }
+        }
+
+        static Guid Save(int number, OrderStatus status, string email, int customerId = CustomerId)
+        {
+            var order = new Order(Guid.NewGuid(), customerId)
             {
                 Status = status, NumericOrderId = number, Name = "Kunde " + number, Email = email,
                 Address = "Kirkevej 3", Zipcode = "8000", City = "Aarhus C", Phone = "12345678"

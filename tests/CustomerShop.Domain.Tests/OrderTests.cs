@@ -42,6 +42,9 @@ namespace CustomerShop.Domain.Tests
                 Assert.Equal(2, @event.ItemId);
                 Assert.Equal("Udsolgt", @event.Reason);
                 Assert.Equal(order.Id, @event.OrderId);
+
+                order.UpdateDeliveryInstruction(DeliveryInstruction.Backyard, null);
+                Assert.Equal("I baghave uden kvit.", order.CustomDeliveryInstructions);
             }
             finally
             {

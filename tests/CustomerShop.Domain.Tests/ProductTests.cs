@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using CustomerShop.Domain.Areas.AddonServices.Queries;
 using CustomerShop.Domain.Areas.AddonServices.Repositories;
 using CustomerShop.Domain.Areas.Basket.Model;
 using CustomerShop.Domain.Areas.Customer.Services;
@@ -105,6 +106,8 @@ namespace CustomerShop.Domain.Tests
             Assert.Equal(0m, repository.Item(context, 711011).RetailPriceWithoutVAT(context.ShopSetting));
             Assert.Equal(new[] { 0, 1, 2, 4, 5, 6 }, tire.OrderQuantiyOptions);
             Assert.Equal(2, tire.StockRate);
+            Assert.Equal(2, repository.Item(context, 711016).AdvancedStockRate);
+            Assert.Null(repository.Service(context, new Rim { RimSize = 17 }));
             Assert.Equal(Ship.AddDays(4), tire.CalculateExpectedDelivery(context.ShopSetting));
 
             // Four tires at 50 capped at 150, plus the private address fee: 170 with VAT, 136 without.
@@ -142,6 +145,7 @@ namespace CustomerShop.Domain.Tests
             Assert.Equal(new[] { 711001 }, bySizes["207/55-16"].Select(t => t.ItemId));
             Assert.Equal(new[] { 711003 }, bySizes["227/45-17"].Select(t => t.ItemId));
             Assert.Equal(new[] { "207/55-16", "215/50-16" }, new TireSpecificationRepository().Alternatives("207/55-16").Select(t => t.Størrelse));
+            Assert.Equal(new[] { "207/55-16", "215/50-16" }, new TireSpecificationRepository().Alternatives("207/55-16", recommendedSizes: new[] { "199/99-16" }).Select(t => t.Størrelse));
         }
 
         [Fact]
@@ -190,6 +194,10 @@ namespace CustomerShop.Domain.Tests
             Assert.Equal(470m, all.Single(i => i.ItemId == 224684).SalesPrice);
             Assert.Equal(5m, all.Single(i => i.ItemId == 8002000).SalesPrice);
             Assert.Equal(62.5m, all.Single(i => i.ItemId == 8001001).SalesPrice);
+            // Counted, then read: the markup is added once.
+            var priced = new ItemRepository().Query(new AddOnServicesQuery(context, false));
+            Assert.Equal(22, priced.Count());
+            Assert.Equal(470m, priced.Single(i => i.ItemId == 224684).SalesPrice);
 
             var available = AddonServicesRepository.Items(true).Select(i => i.ItemId).ToList();
             Assert.Equal(20, available.Count);

@@ -56,10 +56,10 @@ namespace CustomerShop.Domain.Areas.CancellationForm
 				}
 				finally
 				{
-					// The reader is closed before the stamper; the stamper writes the PDF into ms
-					// on Close.
-					if (reader != null) reader.Close();
+					// The stamper writes the PDF into ms on Close and reads from the reader while it
+					// does, so the reader is closed after it.
 					if (stamper != null) stamper.Close();
+					if (reader != null) reader.Close();
 				}
 			}
 			ms.Position = 0;

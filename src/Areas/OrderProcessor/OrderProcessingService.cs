@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using CustomerShop.Domain.Areas.Basket.Model;
 using CustomerShop.Domain.Areas.Basket.Repositories;
 using CustomerShop.Domain.Areas.OrderProcessor.Tasks.OrderConfirmation;
@@ -21,14 +22,15 @@ namespace CustomerShop.Domain.Areas.OrderProcessor
         private readonly OrderRepository orderRepository = new OrderRepository();
 
         /// <summary>
-        /// Fires every 10 seconds. AutoReset together with the thread-pool Elapsed event means runs
-        /// can overlap when one takes longer than 10 seconds.
+        /// Fires every 10 seconds on the thread pool; a tick that comes while a run is still going
+        /// finds it busy and skips.
         /// </summary>
         private readonly System.Timers.Timer timer = new System.Timers.Timer(TimeSpan.FromSeconds(10).TotalMilliseconds)
         {
             AutoReset = true
         };
 
+        private readonly object processing = new object();
         private readonly bool _shouldSendMailsToDebtor;
         private readonly DomainTask<System.Net.Mail.MailMessage> mailMessageDomainTask;
         private readonly ItemRepository itemRepository;
@@ -72,10 +74,12 @@ namespace CustomerShop.Domain.Areas.OrderProcessor
         /// <summary>
         /// Runs three passes in order: summaries for approved orders, confirmations to customers,
         /// then optional copies to debtors. Orders are chosen by status, so a failed order is tried
-        /// again on the next tick.
+        /// again on the next tick. A call while another run is going returns at once.
         /// </summary>
         public void Process()
         {
+            if (!Monitor.TryEnter(processing))
+                return;
             try
             {
                 Log.Info("Processing");
@@ -96,6 +100,10 @@ namespace CustomerShop.Domain.Areas.OrderProcessor
             {
                 // A failure while fetching order lists ends this run only; the timer keeps going.
                 Log.Error("Unable to process orders", ex);
+            }
+            finally
+            {
+                Monitor.Exit(processing);
             }
         }
 

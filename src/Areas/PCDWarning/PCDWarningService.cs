@@ -59,10 +59,9 @@ namespace CustomerShop.Domain.Areas.PCDWarning
 
 
         /// <summary>
-        /// The key leaves out the year hint, so calls that differ only in hint share one cached
-        /// result for an hour.
+        /// The year hint is part of the key, since it changes which cars are selected.
         /// </summary>
-        public string CacheKey { get { return "pcd-cars-" + carYearBegin + "-" + carYearEnd; } }
+        public string CacheKey { get { return "pcd-cars-" + carYearBegin + "-" + carYearEnd + "-" + yearHint; } }
         public TimeSpan MaxAge { get { return TimeSpan.FromHours(1); } }
     }
 

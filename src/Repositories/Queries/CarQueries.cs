@@ -116,9 +116,9 @@ namespace CustomerShop.Domain.Repositories.Queries
                 and brand = @brand
                 and series like @series
                 and (@year <= 0 or (yearbegin <= @year and (yearend >= @year or yearend = 0)))";
-            // The year given to the constructor is not sent; Year is, and 0 or less turns the year
-            // filter off. A yearend of 0 counts as still in production.
-            var editions = connection.Query<EditionSpecification>(sqlSelect, new { brand, series, year = Year, standardProgram = StandardProgram, rimid = RimId }, null, true).ToList();
+            // Year, when set, is sent in place of the year given to the constructor; 0 or less
+            // turns the year filter off. A yearend of 0 counts as still in production.
+            var editions = connection.Query<EditionSpecification>(sqlSelect, new { brand, series, year = Year > 0 ? Year : this.year, standardProgram = StandardProgram, rimid = RimId }, null, true).ToList();
             // A row with "A/B" yields two clones, one per non-blank part.
             return editions.SelectMany(r => r.EditionAggregated.Split('/').Where(s => !string.IsNullOrWhiteSpace(s)).Select(r.Clone));
         }

@@ -66,9 +66,9 @@ namespace CustomerShop.Domain.Areas.AddonServices.Queries
 
             DecorateText(result);
 
-            // DecoratePrice is lazy. Pricing runs and SalesPrice is mutated each time the result
-            // is enumerated, so enumerating twice adds the markup twice.
-            result = DecoratePrice(result);
+            // DecoratePrice is lazy and mutates SalesPrice, so it is run once here; enumerating the
+            // result again does not add the markup again.
+            result = DecoratePrice(result).ToList();
 
             return result;
         }

@@ -66,9 +66,7 @@ namespace CustomerShop.Domain.Areas.Basket.Model
                 items = itemRepository.Query(new ItemsByIdsQuery(order.CustomerId, order.DecendingOrderLines.Select(p => p.ItemId)));
             }
 
-            // A new repository is always created here, so a repository passed in by the caller is
-            // never used for the payment option query.
-            repository = new DapperRepository();
+            repository = repository ?? new DapperRepository();
             // SingleOrDefault leaves PaymentMethod null when the order's payment is not among the
             // customer's options for this total, and throws if two options share the PaymentId.
             PaymentOption paymentOption = repository.Query(new PaymentTypesByCustomerIdQuery(context.CustomerId, order.TotalInclVat))

@@ -437,7 +437,7 @@ namespace CustomerShop.Domain.Areas.Basket.Model {
                 case DeliveryInstruction.Shed:
                     return "I skur uden kvit.";
                 case DeliveryInstruction.Backyard:
-                    return "Ved hoveddør uden kvit.";
+                    return "I baghave uden kvit.";
                 case DeliveryInstruction.DeliveryCentral:
                     return "Med retur til FC";
                 case DeliveryInstruction.Custom:

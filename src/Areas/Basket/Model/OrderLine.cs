@@ -212,8 +212,7 @@ namespace CustomerShop.Domain.Areas.Basket.Model
 		}
 
 		/// <summary>
-		/// Children are not compared, yet GetHashCode mixes them in, so equal lines with different
-		/// children may hash differently.
+		/// Children are compared as well, as GetHashCode mixes them in.
 		/// </summary>
 		public bool Equals(OrderLine other)
 		{
@@ -221,7 +220,7 @@ namespace CustomerShop.Domain.Areas.Basket.Model
 			if (ReferenceEquals(this, other)) return true;
 			return other.Id.Equals(Id) && other.OrderId.Equals(OrderId) && other.ParentId.Equals(ParentId) &&
 				   other.ItemId == ItemId && other.UnitPrice == UnitPrice && other.Quantity == Quantity && other.LastModified.Equals(LastModified) &&
-				   other.Created.Equals(Created);
+				   other.Created.Equals(Created) && other.orderLines.SequenceEqual(orderLines);
 		}
 
 		public override int GetHashCode()

@@ -64,7 +64,7 @@ namespace CustomerShop.Domain.Areas.Basket.ViewModel
         // shipping
         public AddressType AddressType { get; set; }
         public ShipmentType Shipment { get; set; }
-        public bool ShipToDealer => Shipment == ShipmentType.Pickup;
+        public bool ShipToDealer => Shipment == ShipmentType.Pickup || Shipment == ShipmentType.Workshop;
 
         public string CountryName { get; set; }
         public string DeliveryCountry { get; set; }
@@ -100,8 +100,8 @@ namespace CustomerShop.Domain.Areas.Basket.ViewModel
             order.MountInWorkshop = WorkshopMounted;
             order.ShipmentType = Shipment;
 
-            // This overwrites whatever the switch set: ShipToDealer is true only when Shipment is
-            // Pickup, so Workshop and the default case end up false here.
+            // ShipToDealer is true for Pickup and Workshop, the default case included, as the
+            // switch set it.
             order.ShipToDealer = ShipToDealer;
 
             order.DeliveryAddressId = DeliveryAddressId;

@@ -34,11 +34,12 @@ namespace CustomerShop.Domain.Areas.Delivery.Model
         public void Remove(Guid addressId)
         {
 
-            addresses.Remove(addressId);
+            addresses?.Remove(addressId);
         }
 
         public void Update(Guid id, Address address)
         {
+            addresses = addresses ?? new Dictionary<Guid, Address>();
             addresses[id] = address;
         }
 
@@ -69,7 +70,7 @@ namespace CustomerShop.Domain.Areas.Delivery.Model
         /// <summary>
         /// An unknown id yields a new empty Address instead of throwing.
         /// </summary>
-        public Address this[Guid value] => addresses.ContainsKey(value) ? addresses[value] : new Address();
+        public Address this[Guid value] => addresses != null && addresses.ContainsKey(value) ? addresses[value] : new Address();
     }
 
     public class Address

@@ -165,12 +165,13 @@ namespace CustomerShop.Domain.Areas.Payment.Services {
 
             var paymentFee = new PaymentFee();
 
-            var price = Price.WithVAT((decimal) paymentOption.PaymentFee);
+            // An option without a fee set is charged nothing.
+            var price = Price.WithVAT(paymentOption.PaymentFee?.Value ?? 0m);
             var priceWithVat = context.VATService.Update(price, paymentFee, customerContext);
 
             paymentFee.RetailPrice = priceWithVat.AmountWithoutVAT;
             // The fee line is added only when the fee is non-zero, with quantity 0 otherwise.
-            order.Add(context, paymentFee, paymentOption.PaymentFee.Value == 0 ? 0 : 1, 0);
+            order.Add(context, paymentFee, (paymentOption.PaymentFee?.Value ?? 0) == 0 ? 0 : 1, 0);
         }
 
         public object ProcessAccept(Order order, DebtorContext context, string transactionId, string hostIP)

@@ -329,7 +329,7 @@ namespace CustomerShop.Domain.Areas.Products.Model
                 if (QuantityInStock >= 4)
                     return 0;        //Stock >= 4
 
-                if (TotalQuantityInStock >= 0)
+                if (TotalQuantityInStock >= 4)
                     return 1;
 
                 if (TotalQuantityInStock > 0)

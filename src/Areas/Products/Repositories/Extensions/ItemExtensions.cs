@@ -34,9 +34,9 @@ namespace CustomerShop.Domain.Areas.Products.Repositories.Extensions
 
             var item = repository.Query(q);
 
-            // Can return the appended PaymentFee when the id is missing or filtered out, because
-            // ItemsByIdsQuery always adds it last.
-            return item.FirstOrDefault();
+            // ItemsByIdsQuery always adds a PaymentFee last, so the item is picked by its id; a
+            // missing or filtered-out id gives null.
+            return item.FirstOrDefault(i => i.ItemId == itemId);
         }
 
         public static T Item<T>(this ItemRepository repository, DebtorContext context, int itemId) where T : Item
@@ -45,8 +45,8 @@ namespace CustomerShop.Domain.Areas.Products.Repositories.Extensions
                         
             var item = repository.Query(q);            
 
-            // Returns null when the first item is not a T.
-            return item.FirstOrDefault() as T;
+            // Returns null when the item is not a T.
+            return item.FirstOrDefault(i => i.ItemId == itemId) as T;
         }
 
         public static Item Service(this ItemRepository repository, DebtorContext context, Rim rim)
@@ -57,20 +57,20 @@ namespace CustomerShop.Domain.Areas.Products.Repositories.Extensions
 
             var item = repository.Query(q);
 
-            return item.FirstOrDefault();
+            return item.FirstOrDefault(i => i.ItemId == itemId);
         }
 
        
 
         public static Item Fee(this ItemRepository repository, DebtorContext context)
         {
-            // PaymentFee is appended after the queried items, so FirstOrDefault returns the
-            // database item when it is found and not filtered out.
+            // PaymentFee is appended after the queried items, so the fee item is picked by its id;
+            // null when it is not found or filtered out.
             var q = new ItemsByIdsQuery(context.CustomerId, new[] { 8002000 });
 
             var item = repository.Query(q);
 
-            return item.FirstOrDefault();
+            return item.FirstOrDefault(i => i.ItemId == 8002000);
         }
     }
 }

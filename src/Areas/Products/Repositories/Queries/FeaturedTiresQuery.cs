@@ -13,9 +13,9 @@ namespace CustomerShop.Domain.Areas.Products.Repositories.Queries
 
     /// <summary>
     /// Returns up to three featured tires, each with a distinct large image, with the customer's
-    /// prices. The result check is typed for Rim lists, not Tire lists.
+    /// prices.
     /// </summary>
-    public class FeaturedTiresQuery: IQuery<IEnumerable<Tire>>, ICachable<IEnumerable<Tire>>, ICheckCachedResult<IEnumerable<Rim>>
+    public class FeaturedTiresQuery: IQuery<IEnumerable<Tire>>, ICachable<IEnumerable<Tire>>, ICheckCachedResult<IEnumerable<Tire>>
     {
         private readonly int customerId;
         private readonly int take;
@@ -91,6 +91,6 @@ namespace CustomerShop.Domain.Areas.Products.Repositories.Queries
         /// <summary>
         /// A result counts as satisfactory with 3 or more items.
         /// </summary>
-        public Func<IEnumerable<Rim>, bool> SatisfactoryResult => (tires) => tires.Count() >= 3;
+        public Func<IEnumerable<Tire>, bool> SatisfactoryResult => (tires) => tires.Count() >= 3;
     }
 }
