@@ -14,15 +14,18 @@ namespace CustomerShop.Domain.Tests
     public class CarRegistrationTests
     {
         static bool seeded;
+        static string vehicles;
+        static VehicleRegister.Server register;
 
         public CarRegistrationTests()
         {
             Db.Start();
             if (seeded) return;
             seeded = true;
-            var vehicles = Path.GetTempFileName();
+            vehicles = Path.GetTempFileName();
             File.WriteAllLines(vehicles, new[] { "RG11170; 2012; 01-02-2010; Regcar, Alpha, 1,6 5d; e013-5; e1*2001/116*0123*05; 77", "RG11171;;;;;;; RG11170" });
-            new VehicleRegister.Server(14380, vehicles).Start();
+            register = new VehicleRegister.Server(14380, vehicles);
+            register.Start();
             // Matched by type approval number.
             Car(71160, "Regcar", "Alpha", "1,6 5d", "A", "5 x 112", 1980, 1985, "77kw", "e13", 5);
             // Betacar Beta: the 2,0 TDI editions share one edition group with two bolt patterns.
@@ -37,7 +40,9 @@ namespace CustomerShop.Domain.Tests
             Db.Execute(@"insert into cs.carRegistrations (RegistrationNumber, Description, TypeApprovalNumber, TypeApprovalSubNumber, ModelYear, EngineSize, Quality, RawResponse, RawResponseTab1)
                          values (@Plate, @Description, @Number, @Sub, @ModelYear, @EngineSize, 0, '<html>tab0</html>', '<html>tab1</html>')",
                 new[] { new { Plate = "ab11160", Description = "Regcar, Alpha, 1,6 5d", Number = "e13", Sub = 5, ModelYear = new DateTime(1982, 1, 1), EngineSize = 77 },
-                        new { Plate = "cd11161", Description = "Betacar, Beta, 2,0 TDI 5d", Number = "", Sub = 0, ModelYear = new DateTime(1992, 1, 1), EngineSize = 103 } });
+                        new { Plate = "cd11161", Description = "Betacar, Beta, 2,0 TDI 5d", Number = "", Sub = 0, ModelYear = new DateTime(1992, 1, 1), EngineSize = 103 },
+                        new { Plate = "ef11163", Description = "Regcar, Alpha", Number = "", Sub = 0, ModelYear = new DateTime(1982, 1, 1), EngineSize = 77 },
+                        new { Plate = "ef11164", Description = "Regcar Alpha", Number = "", Sub = 0, ModelYear = new DateTime(1982, 1, 1), EngineSize = 77 } });
         }
 
         static void Car(int id, string brand, string series, string edition, string group, string pcd, int yearBegin, int yearEnd, string engine = null, string approval = null, int? sub = null)
@@ -67,12 +72,16 @@ namespace CustomerShop.Domain.Tests
             Assert.Equal(71161, stored.Car);
             Assert.True(stored.HasPCDVariance);
             Assert.Contains("EngineSizeReducer", stored.Log);
+            // A description without a series, or without a brand, matches no car.
+            Assert.Null(service.Lookup("EF11163").Car);
+            Assert.Null(service.Lookup("EF11164").Car);
 
             var count = new CarRegistrationRepository().All().Count();
             var invalid = service.Lookup("TOOLONGPLATE");
             Assert.Equal(new[] { "Invalid registration number" }, invalid.Errors);
             Assert.Null(invalid.Car);
             Assert.Equal(count, new CarRegistrationRepository().All().Count());
+            Assert.False(CarRegistration.TryParseTypeApprovalNumber("A", out _));
         }
 
         [Fact]
@@ -101,12 +110,37 @@ namespace CustomerShop.Domain.Tests
         }
 
         [Fact]
+        public void Job11_a_plate_the_register_does_not_know_or_that_finds_the_sites_down_is_stored_without_a_car()
+        {
+            var service = new CarRegistrationService();
+
+            var unknown = service.Lookup("ZZ11172");
+            Assert.Null(unknown.Car);
+            Assert.Contains("Invalid response from provider", unknown.Errors);
+            Assert.NotNull(new CarRegistrationRepository()["zz11172"]);
+
+            register.Dispose();
+            try
+            {
+                Assert.Null(service.Lookup("ZZ11173").Car);
+                Assert.NotNull(new CarRegistrationRepository()["zz11173"]);
+            }
+            finally
+            {
+                register = new VehicleRegister.Server(14380, vehicles);
+                register.Start();
+            }
+        }
+
+        [Fact]
         public void Job12_warns_for_an_edition_with_two_bolt_patterns_only()
         {
             var cars = new CarRepository();
             var warnings = new PCDWarningService();
 
             Assert.True(warnings.ShouldWarn(cars.ByCarId(71170)));
+            // Built in 2000, after either edition: no warning.
+            Assert.False(warnings.ShouldWarn(cars.ByCarId(71170), 2000));
             Assert.True(warnings.ShouldWarn(cars.ByCarId(71171)));
             Assert.False(warnings.ShouldWarn(cars.ByCarId(71172)));
         }

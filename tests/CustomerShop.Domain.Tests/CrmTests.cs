@@ -59,20 +59,26 @@ namespace CustomerShop.Domain.Tests
                 Assert.Single(report.VisitsBySalesman);
                 Assert.Equal("Hjulbutikken", (await report.GetGeoCustomer(new[] { "2101", "2102" })).Single().Name);
             }
+            // Salesman ids are compared upper-cased.
+            var later = day.AddMonths(1);
+            visits.Update(new Visit { CustomerNo = "D2101", SalesmanUserId = "s2105", VisitType = VisitTypes.Phone, DateCreated = later, ScheduleDateTime = later });
+            Assert.Equal(new[] { "S2105" }, visits.GetVisitsInInterval(later.AddDays(-1), later.AddDays(1), VisitTypes.Na, "S2105").Select(v => v.SalesmanUserId));
+            Assert.Equal(Purposes.Other, CrmEnumConverter.VisitPurposeStringToInt(CrmEnumConverter.VisitPurposeIntToString(Purposes.Other)));
         }
 
         [Fact]
         public void Salesmen_are_found_by_their_debtor_and_listed_by_group()
         {
-            Db.Execute("insert into dbo.[EW$Debitor] (Nummer, [Customer Id], Navn) values ('D2201', 2201, 'Sælger Hansen'), ('D2202', 2202, 'Sælger Jensen')", null, Nav);
-            Db.Execute("insert into dbo.[EW$Kontakt] ([No_], Navn, [E-mail]) values ('K2201', 'Per Hansen', 'per@lanmenex.dk'), ('K2202', 'Ole Jensen', 'ole@lanmenex.dk')", null, Nav);
-            Db.Execute("insert into dbo.[EW$Kontaktrelation] ([Kontaktnr_], Nummer, [Sammenkæd med tabel]) values ('K2201', 'D2201', 1), ('K2202', 'D2202', 1)", null, Nav);
-            Db.Execute("insert into dbo.[EW$Sælger] (Kode, Navn, [E-mail], Mobiltlf, Status, MedlemAfGrp) values ('S2201', 'Per Hansen', 'per@lanmenex.dk', '20202020', 1, 'SALG;SALGSRAPPORT'), ('S2202', 'Ole Jensen', 'ole@lanmenex.dk', '30303030', 1, 'LAGER')", null, Nav);
+            Db.Execute("insert into dbo.[EW$Debitor] (Nummer, [Customer Id], Navn) values ('D2201', 2201, 'Sælger Hansen'), ('D2202', 2202, 'Sælger Jensen'), ('D2203', 2203, 'Sælger Berg')", null, Nav);
+            Db.Execute("insert into dbo.[EW$Kontakt] ([No_], Navn, [E-mail]) values ('K2201', 'Per Hansen', 'per@lanmenex.dk'), ('K2202', 'Ole Jensen', 'ole@lanmenex.dk'), ('K2203', 'Eva Berg', 'eva@lanmenex.dk')", null, Nav);
+            Db.Execute("insert into dbo.[EW$Kontaktrelation] ([Kontaktnr_], Nummer, [Sammenkæd med tabel]) values ('K2201', 'D2201', 1), ('K2202', 'D2202', 1), ('K2203', 'D2203', 1)", null, Nav);
+            Db.Execute("insert into dbo.[EW$Sælger] (Kode, Navn, [E-mail], Mobiltlf, Status, MedlemAfGrp) values ('S2201', 'Per Hansen', 'per@lanmenex.dk', '20202020', 1, 'SALG;SALGSRAPPORT'), ('S2202', 'Ole Jensen', 'ole@lanmenex.dk', '30303030', 1, 'LAGER'), ('S2203', 'Eva Berg', 'eva@lanmenex.dk', '40404040', 0, 'SALG')", null, Nav);
 
             var salesmen = new SalesmanService();
             var per = salesmen.GetById("D2201");
             Assert.Equal(new[] { "S2201", "Per Hansen", "20202020" }, new[] { per.Code, per.Name, per.MobilePhone });
             Assert.Null(salesmen.GetById("D2202"));
+            Assert.Null(salesmen.GetById("D2203"));
             var list = salesmen.GetSalesmanList().Select(s => s.Code).ToList();
             Assert.Contains("S2201", list);
             Assert.DoesNotContain("S2202", list);

@@ -58,13 +58,14 @@ namespace CustomerShop.Domain.Tests
         [Fact]
         public void A_page_is_found_by_its_slug_among_pages_sharing_a_title()
         {
-            Db.Execute("insert into cs.DebtorPages ([Customer Id], Title, Body, SortIndex, IsActive) values (2001, 'Om os', '<p>Første</p>', 1, 1), (2001, 'Om os', '<p>Anden</p>', 2, 1), (2001, 'Kontakt', '<p>Ring</p>', 3, 1), (2001, 'Gammel', '<p>Væk</p>', 4, 0)", null, "WebData");
+            Db.Execute("insert into cs.DebtorPages ([Customer Id], Title, Body, SortIndex, IsActive) values (2001, 'Om os', '<p>Første</p>', 1, 1), (2001, 'Om os', '<p>Anden</p>', 2, 1), (2001, 'Kontakt', '<p>Ring</p>', 3, 1), (2001, 'Gammel', '<p>Væk</p>', 4, 0), (2001, 'Priser', '<p>Pris</p>', 0, 1), (2001, 'Priser', '<p>Pris</p>', 0, 1)", null, "WebData");
             using (var pages = new PageRepository())
             {
                 Assert.Equal("<p>Anden</p>", pages.BySlug(2001, "om-os-2").Body);
                 Assert.Equal("<p>Ring</p>", pages.BySlug(2001, "kontakt").Body);
                 Assert.Null(pages.BySlug(2001, "om-os"));
                 Assert.Null(pages.BySlug(2001, "gammel"));
+                Assert.Equal("<p>Pris</p>", pages.BySlug(2001, "priser").Body);
             }
         }
 

@@ -45,7 +45,8 @@ namespace CustomerShop.Domain.Areas.CRM.Collections
 		/// <returns>All visits between from and to.</returns>
 		public List<Visit> GetVisitsInInterval(DateTime from, DateTime to, VisitTypes visitType = VisitTypes.Na, string salesmanId = null)
 		{
-			var list = visitsIntervalled(from, to);
+			// Read once, so the upper-cased ids below are the ones filtered and returned.
+			IEnumerable<Visit> list = visitsIntervalled(from, to).ToList();
 
 			foreach (var item in list)
 			{

@@ -85,8 +85,7 @@ namespace CustomerShop.Domain.Areas.CRM.Models
         }
 
         /// <summary>
-        /// Throws on null input. "andet" is not matched and returns Na rather than Other, so Other
-        /// does not round-trip through its display name.
+        /// Throws on null input.
         /// </summary>
         public static Purposes VisitPurposeStringToInt(string visitPurpose)
         {
@@ -107,6 +106,8 @@ namespace CustomerShop.Domain.Areas.CRM.Models
                     return Purposes.ConstructionSite;
                 case "morgenmøde":
                     return Purposes.MorningMeeting;
+                case "andet":
+                    return Purposes.Other;
                 default:
                     return Purposes.Na;
             }

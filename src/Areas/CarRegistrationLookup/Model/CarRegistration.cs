@@ -95,9 +95,12 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Model
             if (!match.Success)
                 return false;
 
-            // The number group may be empty, as in "A" or "A-3", and int.Parse then throws rather
-            // than returning false; a non-empty group drops leading zeros, so "e013" gives "e13".
-            typeApprovalNumber = match.Groups["letter"].Value + int.Parse(match.Groups["number"].Value);
+            // The number group may be empty, as in "A" or "A-3", which gives false; a number drops
+            // its leading zeros, so "e013" gives "e13".
+            int number;
+            if (!int.TryParse(match.Groups["number"].Value, out number))
+                return false;
+            typeApprovalNumber = match.Groups["letter"].Value + number;
             return true;
         }
 

@@ -222,8 +222,8 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
 
             var nodes = doc.DocumentNode.SelectNodes("//label");
             // Labels are matched on a fragment of the text, which keeps the match independent of
-            // the leading Danish letters.
-            var node1 = nodes.FirstOrDefault(l => l.InnerText.Contains("rste effekt"));
+            // the leading Danish letters. A page with no labels gives null.
+            var node1 = nodes?.FirstOrDefault(l => l.InnerText.Contains("rste effekt"));
             if (node1 == null) return;
             var parent = node1.ParentNode.ParentNode;
 
@@ -302,7 +302,7 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
 
             {
                 var nodes = doc.DocumentNode.SelectNodes(".//label");
-                var node1 = nodes.FirstOrDefault(l => l.InnerText.Contains("Typeanmeldelses"));
+                var node1 = nodes?.FirstOrDefault(l => l.InnerText.Contains("Typeanmeldelses"));
                 if (node1 == null)
                 {
                     carRegistration.AddError("Invalid response from provider");
@@ -340,7 +340,7 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
 
             {
                 var nodes = doc.DocumentNode.SelectNodes(".//label");
-                var node2 = nodes.FirstOrDefault(l => l.InnerText.Contains("EF-Type-godkendelsenr"));
+                var node2 = nodes?.FirstOrDefault(l => l.InnerText.Contains("EF-Type-godkendelsenr"));
                 if (node2 == null)
                 {
                     carRegistration.AddError("Invalid response from provider");
@@ -367,8 +367,9 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
         /// </summary>
         private static string GetValue(HtmlNode documentNode, string fieldName)
         {
-            // Both labels and spans are searched, so the field name may appear in either element.
-            var nodes = documentNode.SelectNodes("//label").Concat(documentNode.SelectNodes("//span"));
+            // Both labels and spans are searched, so the field name may appear in either element;
+            // SelectNodes gives null when there are none.
+            var nodes = (documentNode.SelectNodes("//label") ?? Enumerable.Empty<HtmlNode>()).Concat(documentNode.SelectNodes("//span") ?? Enumerable.Empty<HtmlNode>());
             var node1 = nodes.FirstOrDefault(l => l.InnerText.Contains(fieldName));
             if (node1 == null) return null;
 
@@ -389,7 +390,7 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
 
         private static string GetValue2(HtmlNode documentNode, string fieldName)
         {
-            var nodes = documentNode.SelectNodes("//label").Concat(documentNode.SelectNodes("//span"));
+            var nodes = (documentNode.SelectNodes("//label") ?? Enumerable.Empty<HtmlNode>()).Concat(documentNode.SelectNodes("//span") ?? Enumerable.Empty<HtmlNode>());
             var node1 = nodes.FirstOrDefault(l => l.InnerText.Contains(fieldName));
             if (node1 == null) return null;
 
@@ -424,7 +425,19 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
                 "/dmr-front/appmanager/skat/dmr?_nfpb=true&_windowLabel=kerne_vis_koeretoej&kerne_vis_koeretoej_actionOverride=%2Fdk%2Fskat%2Fdmr%2Ffront%2Fportlets%2Fkoeretoej%2Fnested%2FfremsoegKoeretoej%2Fsearch&_pageLabel=vis_koeretoej_side"),
                 "post");
 
-            using (var writer = new StreamWriter(request.GetRequestStream()))
+            // A refused connection is traced, like the failures below.
+            Stream requestStream;
+            try
+            {
+                requestStream = request.GetRequestStream();
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Trace.WriteLine(ex);
+                return;
+            }
+
+            using (var writer = new StreamWriter(requestStream))
             {
                 writer.Write("dmrFormToken=");
                 writer.Write(skatSession.FormToken);
@@ -577,11 +590,12 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
                     PHPSESSID = sessionKey,
                     skriv = registrationNumber
                 });                
-                // Blocks synchronously; ConfigureAwait(false) avoids resuming on a captured
-                // context.
-                var response = client.GetAsync(url).ConfigureAwait(false).GetAwaiter().GetResult();
+                HttpResponseMessage response = null;
                 try
                 {
+                    // Blocks synchronously; ConfigureAwait(false) avoids resuming on a captured
+                    // context.
+                    response = client.GetAsync(url).ConfigureAwait(false).GetAwaiter().GetResult();
                     if (!response.IsSuccessStatusCode)
                     {
                         return null;
@@ -600,14 +614,20 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
                             {
                                 var serializer = new JsonSerializer();
                                 var result = serializer.Deserialize<NummerpaldeNetResponse>(jsonReader);
-                                return result.ParseRegistrationNumber();
+                                // An empty body reads as null.
+                                return result?.ParseRegistrationNumber();
                             }
                         }
                     }
                 }
+                catch (Exception ex)
+                {
+                    System.Diagnostics.Trace.WriteLine(ex);
+                    return null;
+                }
                 finally
                 {
-                    response.Dispose();
+                    response?.Dispose();
                 }                
             }
         }

@@ -101,11 +101,10 @@ namespace CustomerShop.Domain.Areas.Debtor.Model
             get { return ExtraDeliveryTimeInt.HasValue ? TimeSpan.FromDays(ExtraDeliveryTimeInt.Value) : TimeSpan.Zero; }
             set
             {
-                // Subtracts the full TotalDays span from the value, leaving any remainder that a
-                // day count cannot hold; for example, 1.5 days leaves a positive remainder and is
-                // rejected.
-                var valueMilliseconds = value.Add(TimeSpan.FromDays(value.TotalDays * -1)).TotalMilliseconds;
-                if (valueMilliseconds > 0)
+                // Subtracts the whole days from the value, leaving any remainder that a day count
+                // cannot hold; for example, 1.5 days leaves a remainder and is rejected.
+                var valueMilliseconds = value.Add(TimeSpan.FromDays((int)value.TotalDays * -1)).TotalMilliseconds;
+                if (valueMilliseconds != 0)
                     throw new ArgumentException("Only whole days supported for now");
                 // Negative whole-day spans pass the check above and are stored as negative counts.
                 ExtraDeliveryTimeInt = (int) value.TotalDays;

@@ -145,6 +145,7 @@ namespace CustomerShop.Domain.Areas.Debtor.Repositories
                     var doc = list.First();
                     var file = MongoSingleton.Instance.Db.Database.GridFS.FindOneById(new ObjectId(doc.FileId));
                     FileStreamResult fsr = new FileStreamResult(file.OpenRead(), file.ContentType);
+                    using (fsr.FileStream)
                     using (var ms = new MemoryStream())
                     {
                         fsr.FileStream.CopyTo(ms);

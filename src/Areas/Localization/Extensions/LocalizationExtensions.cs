@@ -52,7 +52,7 @@ namespace CustomerShop.Domain.Areas.Localization.Extensions {
 					case "da-DK":
 						return new RawString("<span style='font-size:10px'>DKK</span>" + (postSpace ? "&nbsp;" : "") + value);
 					case "sv-SE":
-						return new RawString("<span style='font-size:10px'>DKK</span>" + (postSpace ? "&nbsp;" : "") + value);
+						return new RawString("<span style='font-size:10px'>SEK</span>" + (postSpace ? "&nbsp;" : "") + value);
 					// Unlisted languages get the bare value with no currency label.
 					default:
 						return new RawString(value);
@@ -73,7 +73,7 @@ namespace CustomerShop.Domain.Areas.Localization.Extensions {
 				case "da-DK":
 					return new HtmlString(string.Format("<span class=currencySymbol>DKK</span>{0}<span name=amount>{1}</span>", postSpace ? "&nbsp;" : "" ,value));
 				case "sv-SE":
-					return new HtmlString(string.Format("<span class=currencySymbol>DKK</span>{0}<span name=amount>{1}</span>", postSpace ? "&nbsp;" : "", value));
+					return new HtmlString(string.Format("<span class=currencySymbol>SEK</span>{0}<span name=amount>{1}</span>", postSpace ? "&nbsp;" : "", value));
 				default:
 					return new HtmlString(value);
 			}

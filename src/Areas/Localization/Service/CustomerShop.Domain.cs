@@ -65,28 +65,38 @@ namespace CustomerShop.Domain.Areas.Localization.Service {
             if (IsRelease())
                 return Formatted(defaultText);
 
-            // Refresh is needed because FileInfo caches Exists, and another write may have created
-            // the file since the last check.
-            generatedTranslationsFile.Refresh();
-            IDictionary<string, string> local = generatedTranslationsFile.Exists
-                                  ? ReadFromGeneratedFile()
-                                  : new Dictionary<string, string>();
-
-            if (!local.ContainsKey(key))
+            // The semaphore is static, so the read and rewrite of the file by every culture's
+            // instance in this process are serialized and no other request's new key is lost.
+            localWriter.WaitOne();
+            try
             {
-                local.Add(key, defaultText);
-                TryWriteLocalizedData(local);
+                // Refresh is needed because FileInfo caches Exists, and another write may have created
+                // the file since the last check.
+                generatedTranslationsFile.Refresh();
+                IDictionary<string, string> local = generatedTranslationsFile.Exists
+                                      ? ReadFromGeneratedFile()
+                                      : new Dictionary<string, string>();
+
+                if (!local.ContainsKey(key))
+                {
+                    local.Add(key, defaultText);
+                    TryWriteLocalizedData(local);
+                }
+
+                if (FullLocalizationWrite)
+                {
+                    // Generated entries win over built-in ones with the same key. The result is
+                    // ordered by key so the file is written in sorted order.
+                    var dicOrdered = local.Concat(LocalizeDictionary.Where(k => !local.ContainsKey(k.Key)))
+                        .OrderBy(d => d.Key)
+                        .ToDictionary(d => d.Key, f => f.Value);
+
+                    TryWriteLocalizedData(dicOrdered);
+                }
             }
-
-            if (FullLocalizationWrite)
+            finally
             {
-                // Generated entries win over built-in ones with the same key. The result is
-                // ordered by key so the file is written in sorted order.
-                var dicOrdered = local.Concat(LocalizeDictionary.Where(k => !local.ContainsKey(k.Key)))
-                    .OrderBy(d => d.Key)
-                    .ToDictionary(d => d.Key, f => f.Value);
-
-                TryWriteLocalizedData(dicOrdered);
+                localWriter.Release();
             }
 
             // When the text is not in the built-in table, it is returned without the line-break
@@ -133,22 +143,14 @@ namespace CustomerShop.Domain.Areas.Localization.Service {
                 Add(json, pile);
             }
            
-            // The semaphore is static, so writes from every culture's instance in this process are
-            // serialized. FileMode.Create empties the file before it is rewritten.
-            localWriter.WaitOne();
-            try
+            // Called while Localized holds the semaphore. FileMode.Create empties the file before
+            // it is rewritten.
+            using (var fs = generatedTranslationsFile.Open(FileMode.Create, FileAccess.Write, FileShare.None))
+            using (var wstream = new StreamWriter(fs, new UTF8Encoding()))
+            using (var json_writer = new JsonTextWriter(wstream))
             {
-                using (var fs = generatedTranslationsFile.Open(FileMode.Create, FileAccess.Write, FileShare.None))
-                using (var wstream = new StreamWriter(fs, new UTF8Encoding()))
-                using (var json_writer = new JsonTextWriter(wstream))
-                {
-                    var serializer = new JsonSerializer();
-                    serializer.Serialize(json_writer, json);
-                }
-            }
-            finally
-            {
-                localWriter.Release();
+                var serializer = new JsonSerializer();
+                serializer.Serialize(json_writer, json);
             }
         }
 
@@ -208,16 +210,17 @@ namespace CustomerShop.Domain.Areas.Localization.Service {
 
         private static void ReadTree(ref IDictionary<string, string> local, JToken source)
         {
-            // Any object that has a "text" property becomes an entry keyed by its JSON path. For
-            // example {"cart":{"title":{"text":"Cart"}}} gives "cart.title" = "Cart". Values that
-            // are not objects are skipped.
+            // Any object that has a "text" property becomes an entry keyed by its property names
+            // joined with dots, as Localized builds its keys, also for names with brackets or
+            // parentheses. For example {"cart":{"title":{"text":"Cart"}}} gives "cart.title" =
+            // "Cart". Values that are not objects are skipped.
             var jobject = source as JObject;
             if (jobject == null)
                 return;
             foreach (var pair in jobject)
             {
                 if (pair.Key == "text")
-                    local.Add(source.Path, pair.Value.Value<string>());
+                    local.Add(string.Join(".", source.AncestorsAndSelf().OfType<JProperty>().Reverse().Select(p => p.Name)), pair.Value.Value<string>());
                 else
                     ReadTree(ref local, pair.Value);
             }

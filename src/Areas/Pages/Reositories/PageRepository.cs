@@ -39,8 +39,8 @@ namespace CustomerShop.Domain.Areas.Pages.Reositories
         public UserPage BySlug(int customerId, string slug)
         {
             var pagesByCustomer = Query(new PagesByDebtorQuery(customerId, this));
-            // SingleOrDefault throws if two active pages produce the same slug.
-            var pageFirstFetch = pagesByCustomer.SingleOrDefault(p => p.GetSlug() == slug);
+            // Two active pages sharing a title at SortIndex 0 share a slug; the first is taken.
+            var pageFirstFetch = pagesByCustomer.FirstOrDefault(p => p.GetSlug() == slug);
             if (pageFirstFetch == null) return null;
             // The list query loads no Body, so the page is loaded again in full by id.
             return Query(new PageByDebtorAndIdQuery(pageFirstFetch.Id, this));

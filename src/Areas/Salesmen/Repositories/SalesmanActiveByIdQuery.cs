@@ -16,8 +16,8 @@ namespace CustomerShop.Domain.Areas.Salesmen.Repositories
 
         public Salesman Execute(IDbConnection connection)
         {
-            // Requires membership of SALG rather than SALGSRAPPORT and does not filter on Status;
-            // the first match is taken.
+            // Requires an active salesman in SALG rather than SALGSRAPPORT; the first match is
+            // taken.
             return connection.Query<Salesman>(@"
 SELECT 
    [Kode] Code
@@ -26,7 +26,7 @@ SELECT
   inner join [EW$Kontaktrelation] rel on rel.Nummer = deb.nummer and rel.[sammenkæd med tabel]=1
   inner join [EW$Kontakt] k on k.[No_] = rel.[Kontaktnr_]
   inner join [EW$Sælger] s on s.[E-mail] = k.[E-mail]
-  WHERE deb.Nummer = @_no
+  WHERE deb.Nummer = @_no AND s.[Status] = 1
   AND 'SALG' IN (select value from dbo.SplitString([MedlemAfGrp],';',1) where len(value)>0)
 ", new { _no }).FirstOrDefault();
         }

@@ -12,8 +12,8 @@ namespace CustomerShop.Domain.Areas.Salesmen.Repositories
         public List<Salesman> Execute(IDbConnection connection)
         {
             // Only active salesmen in group SALGSRAPPORT; MedlemAfGrp is a semicolon-separated
-            // list. The same salesman may repeat once per linked debtor.
-            return connection.Query<Salesman>(@"SELECT 
+            // list. A salesman linked to several debtors is listed once.
+            return connection.Query<Salesman>(@"SELECT DISTINCT
    s.[Kode] Code
 ,s.[Navn] Name, s.[E-mail] Email, s.[Mobiltlf] MobilePhone, s.[Status], s.[Telefon] Phone, s.[TelefonIP] PhoneIp, s.[Distrikt] District, s.[Ansvarsniveau] ResponsibilityLevel, s.[MedlemAfGrp] MemberOfGrp
   FROM ew$debitor deb

@@ -23,7 +23,7 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Model.Reducers
             if (!context.HasPDCVariance)
             {
                 var pcs = context.Result.Select(i => i.PCD).Select(PitchCircleDiameter.Parse).Distinct().ToList();
-                var hasPCVariance = context.Result.Count() != pcs.Count;
+                var hasPCVariance = pcs.Count > 1;
                 if (hasPCVariance)
                 {
                     Logger.WriteLine("Multiple PCD's found, marking in result. ({0} ... )", string.Join(", ", pcs.Take(10)));
@@ -91,9 +91,12 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Model.Reducers
         {
             var brand = context["brand"];
 
-            // There is no yield break here, so a blank brand falls through to ToLowerInvariant.
+            // A blank brand has no special cases, so only the word itself is yielded.
             if (string.IsNullOrWhiteSpace(brand))
+            {
                 yield return source;
+                yield break;
+            }
 
             switch (brand.ToLowerInvariant())
             {

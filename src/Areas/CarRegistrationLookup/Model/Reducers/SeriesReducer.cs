@@ -37,11 +37,11 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Model.Reducers
             if (string.IsNullOrWhiteSpace(context.Reduced))
                 return;
 
-            // Null when Reduced has no comma; IsMatch then throws on the null input.
+            // Null when Reduced has no comma, which is no valid series either.
             var potentialSeries = regex.FirstGroupMatch(context.Reduced);
 
 
-            if (!ValidSeries.IsMatch(potentialSeries))
+            if (potentialSeries == null || !ValidSeries.IsMatch(potentialSeries))
             {
                 context.Result = Enumerable.Empty<Car>();
                 Logger.WriteLine("Series '{0}' not valid, aborting {1}", potentialSeries, context);

@@ -31,7 +31,7 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Model.Reducers
                 if (!context.HasPDCVariance)
                 {
                     var pcs = context.Result.Select(i => i.PCD).Select(PitchCircleDiameter.Parse).Distinct().ToList();
-                    var hasPCVariance = context.Result.Count() != pcs.Count;
+                    var hasPCVariance = pcs.Count > 1;
                     if (hasPCVariance)
                     {
                         Logger.WriteLine("Multiple PCD's found, marking in result. ({0} ... )", string.Join(", ", pcs.Take(10)));
