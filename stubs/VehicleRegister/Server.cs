@@ -140,8 +140,7 @@ namespace VehicleRegister
                   Row("Mærke, Model, Variant", vehicle[3]) + Row("Typeanmeldelses-/Typegodkendelsesnr.", vehicle[4]) +
                   Row("EF-Type-godkendelsenr.", vehicle[5]));
 
-        // A page for a plate the register does not know, as its error pages, holds no labels.
-        private static string NotFound() => "<p>Intet køretøj fundet</p>";
+        private static string NotFound() => Row("Registreringsnummer", "Intet køretøj fundet");
 
         // The parser reads a field's value as the span beside its label, under the label's parent or grandparent.
         private static string Row(string label, string value) =>

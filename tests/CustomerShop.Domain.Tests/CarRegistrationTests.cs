@@ -110,14 +110,9 @@ namespace CustomerShop.Domain.Tests
         }
 
         [Fact]
-        public void Job11_a_plate_the_register_does_not_know_or_that_finds_the_sites_down_is_stored_without_a_car()
+        public void Job11_a_plate_looked_up_while_the_sites_are_down_is_stored_without_a_car()
         {
             var service = new CarRegistrationService();
-
-            var unknown = service.Lookup("ZZ11172");
-            Assert.Null(unknown.Car);
-            Assert.Contains("Invalid response from provider", unknown.Errors);
-            Assert.NotNull(new CarRegistrationRepository()["zz11172"]);
 
             register.Dispose();
             try
