@@ -217,13 +217,15 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
             // Rewinds after ReadToEnd so HtmlDocument.Load sees the whole page.
             stream.Position = 0;
      
-            var doc = new HtmlDocument();
+            // A page without the expected labels or spans, such as an error page, selects an empty
+            // collection rather than null.
+            var doc = new HtmlDocument { OptionEmptyCollection = true };
             doc.Load(stream, Encoding.UTF8);
 
             var nodes = doc.DocumentNode.SelectNodes("//label");
             // Labels are matched on a fragment of the text, which keeps the match independent of
-            // the leading Danish letters. A page with no labels gives null.
-            var node1 = nodes?.FirstOrDefault(l => l.InnerText.Contains("rste effekt"));
+            // the leading Danish letters.
+            var node1 = nodes.FirstOrDefault(l => l.InnerText.Contains("rste effekt"));
             if (node1 == null) return;
             var parent = node1.ParentNode.ParentNode;
 
@@ -269,7 +271,9 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
 
             stream.Position = 0;
             
-            var doc = new HtmlDocument();
+            // A page without the expected labels or spans, such as an error page, selects an empty
+            // collection rather than null.
+            var doc = new HtmlDocument { OptionEmptyCollection = true };
             doc.Load(stream, Encoding.UTF8);
 
             // Model year
@@ -302,7 +306,7 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
 
             {
                 var nodes = doc.DocumentNode.SelectNodes(".//label");
-                var node1 = nodes?.FirstOrDefault(l => l.InnerText.Contains("Typeanmeldelses"));
+                var node1 = nodes.FirstOrDefault(l => l.InnerText.Contains("Typeanmeldelses"));
                 if (node1 == null)
                 {
                     carRegistration.AddError("Invalid response from provider");
@@ -340,7 +344,7 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
 
             {
                 var nodes = doc.DocumentNode.SelectNodes(".//label");
-                var node2 = nodes?.FirstOrDefault(l => l.InnerText.Contains("EF-Type-godkendelsenr"));
+                var node2 = nodes.FirstOrDefault(l => l.InnerText.Contains("EF-Type-godkendelsenr"));
                 if (node2 == null)
                 {
                     carRegistration.AddError("Invalid response from provider");
@@ -367,9 +371,8 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
         /// </summary>
         private static string GetValue(HtmlNode documentNode, string fieldName)
         {
-            // Both labels and spans are searched, so the field name may appear in either element;
-            // SelectNodes gives null when there are none.
-            var nodes = (documentNode.SelectNodes("//label") ?? Enumerable.Empty<HtmlNode>()).Concat(documentNode.SelectNodes("//span") ?? Enumerable.Empty<HtmlNode>());
+            // Both labels and spans are searched, so the field name may appear in either element.
+            var nodes = documentNode.SelectNodes("//label").Concat(documentNode.SelectNodes("//span"));
             var node1 = nodes.FirstOrDefault(l => l.InnerText.Contains(fieldName));
             if (node1 == null) return null;
 
@@ -390,7 +393,7 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
 
         private static string GetValue2(HtmlNode documentNode, string fieldName)
         {
-            var nodes = (documentNode.SelectNodes("//label") ?? Enumerable.Empty<HtmlNode>()).Concat(documentNode.SelectNodes("//span") ?? Enumerable.Empty<HtmlNode>());
+            var nodes = documentNode.SelectNodes("//label").Concat(documentNode.SelectNodes("//span"));
             var node1 = nodes.FirstOrDefault(l => l.InnerText.Contains(fieldName));
             if (node1 == null) return null;
 

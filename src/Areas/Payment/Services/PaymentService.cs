@@ -166,12 +166,13 @@ namespace CustomerShop.Domain.Areas.Payment.Services {
             var paymentFee = new PaymentFee();
 
             // An option without a fee set is charged nothing.
-            var price = Price.WithVAT(paymentOption.PaymentFee?.Value ?? 0m);
+            var fee = paymentOption.PaymentFee?.Value ?? 0m;
+            var price = Price.WithVAT(fee);
             var priceWithVat = context.VATService.Update(price, paymentFee, customerContext);
 
             paymentFee.RetailPrice = priceWithVat.AmountWithoutVAT;
             // The fee line is added only when the fee is non-zero, with quantity 0 otherwise.
-            order.Add(context, paymentFee, (paymentOption.PaymentFee?.Value ?? 0) == 0 ? 0 : 1, 0);
+            order.Add(context, paymentFee, fee == 0 ? 0 : 1, 0);
         }
 
         public object ProcessAccept(Order order, DebtorContext context, string transactionId, string hostIP)
