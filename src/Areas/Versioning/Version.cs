@@ -12,14 +12,13 @@ namespace CustomerShop.Domain.Areas.Versioning
         {
             var linkerTime = GetLinkerTime(typeof (Version).Assembly, TimeZoneInfo.Utc);
             var versionNumber = typeof (Version).Assembly.GetName().Version;
-            var retVal = new Version
+            return new Version
             {
                 Major = versionNumber.Major,
                 Minor = versionNumber.Minor,
                 Build = versionNumber.Build,
                 Date = linkerTime
             };
-            return retVal;
         }
 
         public static Version Current
@@ -53,18 +52,16 @@ namespace CustomerShop.Domain.Areas.Versioning
                     stream.Read(buffer, 0, 2048);
 
                 // Assumes the header begins within the first 2048 bytes read.
-                var i = BitConverter.ToInt32(buffer, 0x3C);
+                var headerOffset = BitConverter.ToInt32(buffer, 0x3C);
 
-                var secondsSince1970 = BitConverter.ToInt32(buffer, i + 8);
+                var secondsSince1970 = BitConverter.ToInt32(buffer, headerOffset + 8);
 
                 var epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
                 var linkTimeUtc = epoch.AddSeconds(secondsSince1970);
 
                 // With no target zone, local time is used; callers here pass UTC.
                 var tz = target ?? TimeZoneInfo.Local;
-                var localTime = TimeZoneInfo.ConvertTimeFromUtc(linkTimeUtc, tz);
-
-                return localTime;
+                return TimeZoneInfo.ConvertTimeFromUtc(linkTimeUtc, tz);
             }
             catch (Exception)
             {
