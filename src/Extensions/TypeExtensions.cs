@@ -10,12 +10,11 @@ namespace CustomerShop.Domain.Extensions
         public static IEnumerable<Type> GetTypesThatInheritFrom<T>(this Assembly asm)
         {
             // Returns only concrete classes; T itself is included when it is a concrete class.
-            var query = asm.
+            return asm.
                 GetTypes().
                 Where(t => t.IsClass).
                 Where(t => !t.IsAbstract).
                 Where(t => typeof(T).IsAssignableFrom(t));
-            return query;
         }
     }
 }
