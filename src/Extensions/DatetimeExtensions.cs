@@ -33,9 +33,9 @@ namespace CustomerShop.Domain.Extensions
         /// Throws ArgumentOutOfRangeException when the day does not exist in that month, e.g. 31 in
         /// April; milliseconds are dropped.
         /// </summary>
-        public static DateTime SetDay(this DateTime source, int date)
+        public static DateTime SetDay(this DateTime source, int day)
         {
-            return new DateTime(source.Year, source.Month, date, source.Hour, source.Minute, source.Second, source.Kind);
+            return new DateTime(source.Year, source.Month, day, source.Hour, source.Minute, source.Second, source.Kind);
         }
 
         /// <summary>
