@@ -16,7 +16,7 @@ namespace CustomerShop.Domain.Infrastructure.Database
             // tell whether it exists.
             _transaction = new Lazy<IDbTransaction>(() => connection.BeginTransaction(isolationLevel));
 
-            var tx = _transaction.Value;
+            _ = _transaction.Value;
         }
 
         public void Complete()
