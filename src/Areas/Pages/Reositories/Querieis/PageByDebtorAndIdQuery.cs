@@ -21,7 +21,7 @@ namespace CustomerShop.Domain.Areas.Pages.Reositories.Querieis
         public UserPage Execute(IDbConnection connection)
         {
             // A missing id gives null, which is then passed on to the post-load processor.
-            var userPage = connection.Query<UserPage>("cs.Debtor_PageLoad", new { @Id = pageId }, commandType: CommandType.StoredProcedure).SingleOrDefault();
+            var userPage = connection.Query<UserPage>("cs.Debtor_PageLoad", new { Id = pageId }, commandType: CommandType.StoredProcedure).SingleOrDefault();
             // Slugs are computed from this page alone, so a shared title gets no number suffix
             // here.
             _postLoadProcessor.Process(new[] { userPage });
