@@ -1,4 +1,14 @@
-using System.Linq; using System.Data; using System.Data.SqlClient; using System.Collections.Generic; using Dapper; using CustomerShop.Domain.Model; namespace CustomerShop.Domain.Repositories { public class DebtorRepository : Repository {
+using System.Linq;
+using System.Data;
+using System.Data.SqlClient;
+using System.Collections.Generic;
+using Dapper;
+using CustomerShop.Domain.Model;
+
+namespace CustomerShop.Domain.Repositories
+{
+    public class DebtorRepository : Repository
+    {
         protected override string ConnectionStringSettingName
         {
             get
@@ -53,4 +63,5 @@ using System.Linq; using System.Data; using System.Data.SqlClient; using System.
                 conn.Execute("insert into cs.DebtorTranslationTable ([Id], [DebtorNo], [Customer Id]) values (@Id, @DebtorNo, @CustomerId)", new { Id = shopSetting.Id, DebtorNo = shopSetting.DebtorNo, CustomerId = shopSetting.CustomerId });
             }
         }
-    } }
+    }
+}
