@@ -56,11 +56,11 @@ namespace CustomerShop.Domain.Repositories
         /// <summary>
         /// Always inserts and never updates, so Id comes from the caller and is written as given.
         /// </summary>
-        public void Save(Debtor shopSetting)
+        public void Save(Debtor debtor)
         {
             using (var conn = OpenConnection())
             {
-                conn.Execute("insert into cs.DebtorTranslationTable ([Id], [DebtorNo], [Customer Id]) values (@Id, @DebtorNo, @CustomerId)", new { Id = shopSetting.Id, DebtorNo = shopSetting.DebtorNo, CustomerId = shopSetting.CustomerId });
+                conn.Execute("insert into cs.DebtorTranslationTable ([Id], [DebtorNo], [Customer Id]) values (@Id, @DebtorNo, @CustomerId)", new { Id = debtor.Id, DebtorNo = debtor.DebtorNo, CustomerId = debtor.CustomerId });
             }
         }
     }
