@@ -55,7 +55,7 @@ namespace SqlServer
 
     public sealed class Session : IDisposable
     {
-        const string DateFormat = "yyyy-MM-dd HH:mm:ss.fff";
+        internal const string DateFormat = "yyyy-MM-dd HH:mm:ss.fff";
         static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
         readonly Database db;
         readonly int id;
@@ -398,7 +398,7 @@ namespace SqlServer
     [SqliteFunction(Name = "getdate", Arguments = 0, FuncType = FunctionType.Scalar)]
     sealed class GetDateFunction : SqliteFunction
     {
-        public override object Invoke(object[] a) => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
+        public override object Invoke(object[] a) => DateTime.Now.ToString(Session.DateFormat, CultureInfo.InvariantCulture);
     }
 
     [SqliteFunction(Name = "newid", Arguments = 0, FuncType = FunctionType.Scalar)]
