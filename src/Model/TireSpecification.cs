@@ -90,9 +90,9 @@ namespace CustomerShop.Domain.Model
             // 100/50 = 2.
             var difference = (decimal)(alternative.RulleOmkreds - RulleOmkreds);
             if (difference == 0) return 0;
-            var y = RulleOmkreds / difference;
-            if (y == 0) return 0;
-            return 100 / y;
+            var ratio = RulleOmkreds / difference;
+            if (ratio == 0) return 0;
+            return 100 / ratio;
         }
 
         public override string ToString()
@@ -111,13 +111,13 @@ namespace CustomerShop.Domain.Model
         {
             // The larger of the car's front and rear minimum load index is checked against the
             // tyre's larger index.
-            var spec = System.Math.Max(car.LoadIndexMinFront ?? 0, car.LoadIndexMinBack ?? 0);
-            var størrelse = System.Math.Max(LoadIndexStandard ?? 0, LoadIndexExtraLoad ?? 0);
+            var requiredLoadIndex = System.Math.Max(car.LoadIndexMinFront ?? 0, car.LoadIndexMinBack ?? 0);
+            var loadIndex = System.Math.Max(LoadIndexStandard ?? 0, LoadIndexExtraLoad ?? 0);
 
             // If either side has no load index the tyre is treated as fitting.
-            if (størrelse <= 0 || spec <= 0) return true;
+            if (loadIndex <= 0 || requiredLoadIndex <= 0) return true;
 
-            return størrelse >= spec;
+            return loadIndex >= requiredLoadIndex;
         }
 
         public bool IsAbsoluteMatch(Areas.Products.Model.Rim rim)
