@@ -71,9 +71,9 @@ namespace CustomerShop.Domain.Model
             if (source.Width == null || Width == null)
                 return false;
 
-            if (source.Width > Width && ((double?) source.Width > Width * (double) 1.25))
+            if (source.Width > Width && (source.Width > Width * 1.25))
                 return false;
-            if (source.Width < Width && ((double?) source.Width < Width * (double) 0.8))
+            if (source.Width < Width && (source.Width < Width * 0.8))
                 return false;
 
             var difference = RulleOmkredsDifferenceTo(source);
