@@ -31,10 +31,10 @@ namespace CustomerShop.Domain.Model
             if (split.Count != 2)
                 return null;
 
-            int bc;
-            if (!int.TryParse(split[0], out bc))
+            int boltCount;
+            if (!int.TryParse(split[0], out boltCount))
                 return null;
-            if (bc <= 0)
+            if (boltCount <= 0)
                 return null;
 
             decimal distance;
@@ -45,7 +45,7 @@ namespace CustomerShop.Domain.Model
             if (distance <= 0)
                 return null;
 
-            return new PitchCircleDiameter(bc, distance);
+            return new PitchCircleDiameter(boltCount, distance);
 
         }
 
