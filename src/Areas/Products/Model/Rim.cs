@@ -78,13 +78,13 @@ namespace CustomerShop.Domain.Areas.Products.Model {
                 if (indexOfNavS <= 0)
                     return res;
 
-                var indexOfFirstPeriodAfter = Text2.IndexOf(",", indexOfNavS) - 1;
+                var indexBeforeComma = Text2.IndexOf(",", indexOfNavS) - 1;
 
-                if (indexOfFirstPeriodAfter <= 0)
+                if (indexBeforeComma <= 0)
                     return res; // hole size out of bounds
 
                 // The length runs from the character after "Ø" up to the one before the comma.
-                decimal.TryParse(Text2.Substring(indexOfNavS + 1, (indexOfFirstPeriodAfter - indexOfNavS)), NumberStyles.AllowDecimalPoint, new CultureInfo("en-gb"), out res);
+                decimal.TryParse(Text2.Substring(indexOfNavS + 1, (indexBeforeComma - indexOfNavS)), NumberStyles.AllowDecimalPoint, new CultureInfo("en-gb"), out res);
 
                 return res;
             }
