@@ -16,7 +16,7 @@ namespace CustomerShop.Domain.Areas.Products.Repositories
         public IEnumerable<Tire> ByCar(ShopSetting setting, int customerId, Car car, string freetext = null, string rimsize = null)
         {
             // An explicit rimsize replaces the car's original tyre size as the size filter.
-            return DogGetBySize(customerId, freetext, rimsize ?? car.OriginalTyreSize);
+            return DoGetBySize(customerId, freetext, rimsize ?? car.OriginalTyreSize);
         }
         
         public IEnumerable<Tire> BySize(ShopSetting setting, int customerId, int width, int height, int rimsize, string freetext = null)
@@ -29,10 +29,10 @@ namespace CustomerShop.Domain.Areas.Products.Repositories
             if (width > 0 && height > 0 && rimsize > 0)
                 size = $"{width}/{height}-{rimsize}";
 
-            return DogGetBySize(customerId, freetext, size);
+            return DoGetBySize(customerId, freetext, size);
         }
 
-        IEnumerable<Tire> DogGetBySize(int customerId, string freetext, string size)
+        IEnumerable<Tire> DoGetBySize(int customerId, string freetext, string size)
         {
             // An empty @tyresize or @freetext turns that filter off. Free text matches the start
             // of the maker name, any part of Text1, or the exact item id as text. Prices come from
