@@ -71,8 +71,7 @@ namespace CustomerShop.Domain.Areas.Products.Repositories
             var context = DebtorService.Instance.Context();
             // The design match ignores case. Blacklisted makers are dropped, and the rims are
             // sorted by largest rim size first.
-            var rims = this.Query(new RimsByCarsQuery(new int[] { carId }, customerId: customerId)).Where(r => string.Equals(r.DesignDescription, design, StringComparison.InvariantCultureIgnoreCase)).Where(i => !context.ManufacturerBlackList.Contains(i.ManufacturerId)).OrderByDescending(r => r.RimSize).ToList();
-            return rims;
+            return this.Query(new RimsByCarsQuery(new int[] { carId }, customerId: customerId)).Where(r => string.Equals(r.DesignDescription, design, StringComparison.InvariantCultureIgnoreCase)).Where(i => !context.ManufacturerBlackList.Contains(i.ManufacturerId)).OrderByDescending(r => r.RimSize).ToList();
         }
     }
 }

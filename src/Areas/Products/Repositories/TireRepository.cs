@@ -139,8 +139,7 @@ namespace CustomerShop.Domain.Areas.Products.Repositories
 
             // Each dynamic row's Size and Count become a pair. The CustomerId parameter is passed
             // but unused.
-            var items = result.Select(size => new KeyValuePair<string, int>(size.Size, size.Count)).ToList();
-            return items;
+            return result.Select(size => new KeyValuePair<string, int>(size.Size, size.Count)).ToList();
         }
 
 
@@ -160,9 +159,7 @@ namespace CustomerShop.Domain.Areas.Products.Repositories
                 // Rows are grouped by TyreSize after blacklist filtering. Requested sizes with no
                 // remaining rows are missing from the dictionary. The inner Where repeats the
                 // group's own key test.
-                var dictionary = result.Where(r => !context.ManufacturerBlackList.Contains(r.ManufacturerId)).GroupBy(d => d.TyreSize).ToDictionary(k => k.Key, s => s.Where(t => t.TyreSize == s.Key));
-
-                return dictionary;
+                return result.Where(r => !context.ManufacturerBlackList.Contains(r.ManufacturerId)).GroupBy(d => d.TyreSize).ToDictionary(k => k.Key, s => s.Where(t => t.TyreSize == s.Key));
             }
         }
     }
