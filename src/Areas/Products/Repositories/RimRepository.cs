@@ -52,12 +52,12 @@ namespace CustomerShop.Domain.Areas.Products.Repositories
                 // The same query runs once for item type 1 and once for item type 2, and the two
                 // lists are joined. The CustomerId parameter is passed but the SQL does not use
                 // it.
-                var Manufacturers = connection.Query<Manufacturer>(queryString, new { itemType = 1, CustomerId = customerId }).Concat(connection.Query<Manufacturer>(queryString, new { itemType = 2, CustomerId = customerId }));
+                var manufacturers = connection.Query<Manufacturer>(queryString, new { itemType = 1, CustomerId = customerId }).Concat(connection.Query<Manufacturer>(queryString, new { itemType = 2, CustomerId = customerId }));
 
                 // One maker can appear with several ids, so DistinctBy on Name keeps the first id
                 // seen. Blacklisted ids are removed next, and the list is sorted again because
                 // joining the two results breaks the SQL order.
-                result = Manufacturers.DistinctBy(m => m.Name).Where(i => !context.ManufacturerBlackList.Contains(i.Id)).OrderBy(d => d.Name).ToList();
+                result = manufacturers.DistinctBy(m => m.Name).Where(i => !context.ManufacturerBlackList.Contains(i.Id)).OrderBy(d => d.Name).ToList();
             }
 
             // Absolute expiry of one hour from now, with no sliding renewal.
