@@ -32,21 +32,21 @@ namespace CustomerShop.Domain.Areas.Products.Repositories.Extensions
 
             var q = new ItemsByIdsQuery(customerId, new[] { itemId } );
 
-            var item = repository.Query(q);
+            var items = repository.Query(q);
 
             // ItemsByIdsQuery always adds a PaymentFee last, so the item is picked by its id; a
             // missing or filtered-out id gives null.
-            return item.FirstOrDefault(i => i.ItemId == itemId);
+            return items.FirstOrDefault(i => i.ItemId == itemId);
         }
 
         public static T Item<T>(this ItemRepository repository, DebtorContext context, int itemId) where T : Item
         {
             var q = new ItemsByIdsQuery(context.CustomerId, new[] { itemId });
                         
-            var item = repository.Query(q);            
+            var items = repository.Query(q);            
 
             // Returns null when the item is not a T.
-            return item.FirstOrDefault(i => i.ItemId == itemId) as T;
+            return items.FirstOrDefault(i => i.ItemId == itemId) as T;
         }
 
         public static Item Service(this ItemRepository repository, DebtorContext context, Rim rim)
@@ -55,9 +55,9 @@ namespace CustomerShop.Domain.Areas.Products.Repositories.Extensions
             int itemId = rim.RimSize <= 16 ? 201298 : rim.RimSize <= 19 ? 201299 : 201300;
             var q = new ItemsByIdsQuery(context.CustomerId, new[] { itemId } );
 
-            var item = repository.Query(q);
+            var items = repository.Query(q);
 
-            return item.FirstOrDefault(i => i.ItemId == itemId);
+            return items.FirstOrDefault(i => i.ItemId == itemId);
         }
 
        
@@ -68,9 +68,9 @@ namespace CustomerShop.Domain.Areas.Products.Repositories.Extensions
             // null when it is not found or filtered out.
             var q = new ItemsByIdsQuery(context.CustomerId, new[] { 8002000 });
 
-            var item = repository.Query(q);
+            var items = repository.Query(q);
 
-            return item.FirstOrDefault(i => i.ItemId == 8002000);
+            return items.FirstOrDefault(i => i.ItemId == 8002000);
         }
     }
 }
