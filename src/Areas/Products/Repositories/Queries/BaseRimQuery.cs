@@ -63,12 +63,12 @@ namespace CustomerShop.Domain.Areas.Products.Repositories.Queries
 
             using (var multi = connection.QueryMultiple(query, new { text = this._text, customerId = this.customerId }))
             {
-                var history = multi.Read<Rim>().ToList();
-                var steekRims = multi.Read<SteelRim>().ToList();
+                var rims = multi.Read<Rim>().ToList();
+                var steelRims = multi.Read<SteelRim>().ToList();
                 var tires = multi.Read<Tire>().ToList();
                 // Starting from an empty Item sequence makes the three typed lists concatenate as
                 // Item.
-                var items = Enumerable.Empty<Item>().Concat(history).Concat(steekRims).Concat(tires);
+                var items = Enumerable.Empty<Item>().Concat(rims).Concat(steelRims).Concat(tires);
 
                 // Context is read again for each item inside the filter. ToList below runs it once
                 // before the reader is disposed.
