@@ -72,9 +72,7 @@ namespace CustomerShop.Domain.Areas.Products.Repositories.Queries
 
                 // Context is read again for each item inside the filter. ToList below runs it once
                 // before the reader is disposed.
-                var result = items.Where(i => !Context.ManufacturerBlackList.Contains(i.ManufacturerId));
-
-                return result.ToList();
+                return items.Where(i => !Context.ManufacturerBlackList.Contains(i.ManufacturerId)).ToList();
             }
         }
 
