@@ -30,7 +30,7 @@ namespace CustomerShop.Domain.Tests
             });
             Db.Execute("insert into inventory.CarItemCombinations (CarId, ItemId) values (1053, 9051)");
 
-            using (var repository = new CarRepository2())
+            using (var repository = new CarRepository())
             {
                 Assert.Contains("Zeta", repository.Query(new BrandsQuery()));
                 Assert.Equal(new[] { "Zeta" }, repository.Query(new BrandsQuery { RimId = 9051 }));

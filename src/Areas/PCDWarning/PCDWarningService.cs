@@ -74,7 +74,7 @@ namespace CustomerShop.Domain.Areas.PCDWarning
         public bool ShouldWarn(Car car, int? yearHint = null)
         {
             IEnumerable<int> carIdsWihPcDDuplicates;
-            using (var repo = new CarRepository2())
+            using (var repo = new CarRepository())
             {
                 carIdsWihPcDDuplicates = repo.Query(new CarsWithMultiplePCDsQuery(car.YearBegin ?? 0, car.YearEnd ?? 0, yearHint));
             }

@@ -96,7 +96,7 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Model.Reducers
 
         private static IEnumerable<Car> GetResults(string brand, string replacement)
         {
-            using (var repo = new CarRepository2())
+            using (var repo = new CarRepository())
             {
                 IEnumerable<Car>
                     carResult =
