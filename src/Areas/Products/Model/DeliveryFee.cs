@@ -28,7 +28,7 @@ namespace CustomerShop.Domain.Areas.Products.Model
         /// </summary>
         public bool UpdatePrice(Order order, DebtorContext context, IDictionary<OrderLine, Item> orderLineItems)
         {
-          var price = default(decimal);
+          var price = 0m;
 
           // Only tires and rims count toward the per-unit freight. Shop pickup and delivery to a
           // dealer carry no per-unit freight. Example: 4 tires at 50 gives 200.
