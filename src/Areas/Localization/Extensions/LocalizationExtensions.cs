@@ -96,8 +96,8 @@ namespace CustomerShop.Domain.Areas.Localization.Extensions {
 				routeData = view.ViewContext.RouteData;
 			} else {
 				if (context is Controller) {
-					Controller subject = context as Controller;
-					routeData = subject.RouteData;
+					Controller controller = context as Controller;
+					routeData = controller.RouteData;
 				}
 
 				dynamic dynamicContext = context;

@@ -133,12 +133,12 @@ namespace CustomerShop.Domain.Areas.Localization.Service {
             return false;
         }
 
-        private void TryWriteLocalizedData(IDictionary<string, string> localieDictionary)
+        private void TryWriteLocalizedData(IDictionary<string, string> localizedTexts)
         {
             var json = new Dictionary<string, dynamic>();
-            foreach (var locale in localieDictionary.Keys)
+            foreach (var key in localizedTexts.Keys)
             {
-                var all = locale.Split('.').Concat(new[] { localieDictionary[locale] });
+                var all = key.Split('.').Concat(new[] { localizedTexts[key] });
                 var pile = new Queue<string>(all);
                 Add(json, pile);
             }
@@ -195,16 +195,16 @@ namespace CustomerShop.Domain.Areas.Localization.Service {
 
         private static IDictionary<string, string> ReadStream(Stream stream, IDictionary<string, string> result)
         {
-            dynamic deserializedProduct;
+            dynamic translations;
 
             using (var reader = new StreamReader(stream))
             using (var json_reader = new JsonTextReader(reader))
             {
                 var serializer = new JsonSerializer();
-                deserializedProduct = serializer.Deserialize<JObject>(json_reader);
+                translations = serializer.Deserialize<JObject>(json_reader);
             }
 
-            ReadTree(ref result, deserializedProduct);
+            ReadTree(ref result, translations);
             return result;
         }
 
