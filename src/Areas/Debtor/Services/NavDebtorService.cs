@@ -9,8 +9,8 @@ namespace CustomerShop.Domain.Areas.Debtor.Services
     {
         public NavShopSetting GetNavShopSetting(string customerNo, int customerId)
         {
-            // The settings store uses -1 to mean "not set"; despite the name this is -1, not 0.
-            const int zero = -1;
+            // The settings store uses -1 to mean "not set".
+            const int notSet = -1;
             var repo = new NavDebtorSettingRepository();
             var shopSetting = repo.GetShopSetting(customerNo);
             if (shopSetting == null)
@@ -22,12 +22,12 @@ namespace CustomerShop.Domain.Areas.Debtor.Services
             shopSetting.CustomerId = customerId;
             // Each -1 is turned into null so callers see an unset value instead of a negative
             // amount.
-            shopSetting.FreeShipping = shopSetting.FreeShipping == zero ? null : shopSetting.FreeShipping;
-            shopSetting.MaxFreight = shopSetting.MaxFreight == zero ? null : shopSetting.MaxFreight;
-            shopSetting.PrivateAddressFee = shopSetting.PrivateAddressFee == zero ? null : shopSetting.PrivateAddressFee;
-            shopSetting.BusinessAddressFee = shopSetting.BusinessAddressFee == zero ? null : shopSetting.BusinessAddressFee;
-            shopSetting.ManualPickupFee = shopSetting.ManualPickupFee == zero ? null : shopSetting.ManualPickupFee;
-            shopSetting.PricePerUnit = shopSetting.PricePerUnit == zero ? null : shopSetting.PricePerUnit;
+            shopSetting.FreeShipping = shopSetting.FreeShipping == notSet ? null : shopSetting.FreeShipping;
+            shopSetting.MaxFreight = shopSetting.MaxFreight == notSet ? null : shopSetting.MaxFreight;
+            shopSetting.PrivateAddressFee = shopSetting.PrivateAddressFee == notSet ? null : shopSetting.PrivateAddressFee;
+            shopSetting.BusinessAddressFee = shopSetting.BusinessAddressFee == notSet ? null : shopSetting.BusinessAddressFee;
+            shopSetting.ManualPickupFee = shopSetting.ManualPickupFee == notSet ? null : shopSetting.ManualPickupFee;
+            shopSetting.PricePerUnit = shopSetting.PricePerUnit == notSet ? null : shopSetting.PricePerUnit;
             return shopSetting;
         }
 
