@@ -16,12 +16,11 @@ namespace CustomerShop.Domain.Areas.Debtor.Repositories
         {
             using (var connection = new SqlConnection(ConfigurationManager.ConnectionStrings["connection-navision"].ConnectionString))
             {
-                var setting =
+                return
                     connection.Query<NavShopSetting>("cs.[Customer Shop Settings - Get]", 
                             new { CustomerNo = customerNo }, 
                             commandType: System.Data.CommandType.StoredProcedure)
                         .FirstOrDefault();
-                return setting;   
             }
         }
 
@@ -29,12 +28,11 @@ namespace CustomerShop.Domain.Areas.Debtor.Repositories
         {
             using (var connection = new SqlConnection(ConfigurationManager.ConnectionStrings["connection-navision"].ConnectionString))
             {
-                var setting =
+                return
                     connection.Query<CustomerShopPriceSetting>("[cs].[Customer Shop Price Settings - Get]",
                             new { CustomerNo=customerNo }, 
                             commandType: System.Data.CommandType.StoredProcedure)
                         .ToList();
-                return setting; 
             }
         }
 
@@ -42,12 +40,11 @@ namespace CustomerShop.Domain.Areas.Debtor.Repositories
         {
             using (var connection = new SqlConnection(ConfigurationManager.ConnectionStrings["connection-navision"].ConnectionString))
             {
-                var setting =
+                return
                     connection.Query<NavManufacturer>("[cs].[Customer Shop Manufacturers - Get]",
                             new { CustomerNo = customerNo }, 
                             commandType: System.Data.CommandType.StoredProcedure)
                         .ToList();
-                return setting; 
             }
         }
 
@@ -57,7 +54,7 @@ namespace CustomerShop.Domain.Areas.Debtor.Repositories
             {
                 using (var connection = new SqlConnection(ConfigurationManager.ConnectionStrings["connection-navision"].ConnectionString))
                 {
-                    var setting =connection.Execute("[cs].[Customer Shop General Settings - Update]", new
+                    connection.Execute("[cs].[Customer Shop General Settings - Update]", new
                     {
                         ShopName = shopSetting.ShopName,
                         ShopPayoff = shopSetting.ShopPayoff,
@@ -90,7 +87,7 @@ namespace CustomerShop.Domain.Areas.Debtor.Repositories
             {
                 using (var connection = new SqlConnection(ConfigurationManager.ConnectionStrings["connection-navision"].ConnectionString))
                 {
-                    var setting =connection.Execute("[cs].[Customer Shop Shipment Settings - Update]", new
+                    connection.Execute("[cs].[Customer Shop Shipment Settings - Update]", new
                     {
                         ExtraDeliveryTime = shopSetting.ExtraDeliveryTime,      
                         AllowDropShipment = shopSetting.AllowDropShipment,
@@ -119,7 +116,7 @@ namespace CustomerShop.Domain.Areas.Debtor.Repositories
             {
                 using (var connection = new SqlConnection(ConfigurationManager.ConnectionStrings["connection-navision"].ConnectionString))
                 {
-                    var setting =connection.Execute("[cs].[Customer Shop Tech Settings - Update]", new
+                    connection.Execute("[cs].[Customer Shop Tech Settings - Update]", new
                     {
                         HomeLink = shopSetting.HomeLink,
                         HomeFeatureLeft = shopSetting.HomeFeatureLeft, 
@@ -149,7 +146,7 @@ namespace CustomerShop.Domain.Areas.Debtor.Repositories
             {
                 using (var connection = new SqlConnection(ConfigurationManager.ConnectionStrings["connection-navision"].ConnectionString))
                 {
-                    var setting =connection.Execute("[cs].[Customer Shop Default Price Settings - Update]", new
+                    connection.Execute("[cs].[Customer Shop Default Price Settings - Update]", new
                     {
                         DefaultRelativeMarkup = shopSetting.DefaultRelativeMarkup,
                         DefaultAbsoluteMarkup = shopSetting.DefaultAbsoluteMarkup,
@@ -171,7 +168,7 @@ namespace CustomerShop.Domain.Areas.Debtor.Repositories
             {
                 using (var connection = new SqlConnection(ConfigurationManager.ConnectionStrings["connection-navision"].ConnectionString))
                 {
-                    var setting =connection.Execute("cs.[Customer Shop Price Settings - Update]", new
+                    connection.Execute("cs.[Customer Shop Price Settings - Update]", new
                     {
                         Hide = priceSetting.Hide,
                         RelativeMarkup = priceSetting.RelativeMarkup,
@@ -196,7 +193,7 @@ namespace CustomerShop.Domain.Areas.Debtor.Repositories
             {
                 foreach (var man in manufacturerSetting)
                 {
-                    var setting =connection.Execute("[cs].[Customer Shop Manufacturer - Update]", new
+                    connection.Execute("[cs].[Customer Shop Manufacturer - Update]", new
                     {
                         CustomerNo = customerNo,
                         ManufacturerCode = man.Key,
@@ -219,7 +216,7 @@ namespace CustomerShop.Domain.Areas.Debtor.Repositories
             {
                 using (var connection = new SqlConnection(ConfigurationManager.ConnectionStrings["connection-navision"].ConnectionString))
                 {
-                    var setting =connection.Execute("[cs].[Lds_WebData_UpdateDebtor_Touch]",
+                    connection.Execute("[cs].[Lds_WebData_UpdateDebtor_Touch]",
                         new {CustomerNo = customerNo, CustomerId = customerId}, 
                         commandType: System.Data.CommandType.StoredProcedure);
                     
@@ -237,7 +234,7 @@ namespace CustomerShop.Domain.Areas.Debtor.Repositories
         {
             using (var connection = new SqlConnection(ConfigurationManager.ConnectionStrings["connection-navision"].ConnectionString))
             {
-                var setting =connection.ExecuteScalar("[cs].[Lds_Web_CustomerShop_Manufacturers_Create]",
+                connection.ExecuteScalar("[cs].[Lds_Web_CustomerShop_Manufacturers_Create]",
                     new {
                         CustomerNo = customerNo
                     },
