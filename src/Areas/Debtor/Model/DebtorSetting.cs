@@ -65,9 +65,9 @@ namespace CustomerShop.Domain.Areas.Debtor.Model
         public CultureInfo GetLangauge()
         {
             CultureInfo cultureInfo = null;
-            var bo = ConfigurationManager.AppSettings["Override-Locale"];
-            if (!String.IsNullOrWhiteSpace(bo))
-                return new CultureInfo(bo);
+            var overrideLocale = ConfigurationManager.AppSettings["Override-Locale"];
+            if (!String.IsNullOrWhiteSpace(overrideLocale))
+                return new CultureInfo(overrideLocale);
 
             if (!String.IsNullOrWhiteSpace(Language))
             {

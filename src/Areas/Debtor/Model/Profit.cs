@@ -24,17 +24,17 @@ namespace CustomerShop.Domain.Areas.Debtor.Model
             if (itemPrice < 1.0f)
                 return 0;
 
-            var t = Find(item);
-            if (t == null)
+            var priceSetting = Find(item);
+            if (priceSetting == null)
                 return itemPrice;
 
-            if (t.IsHidden())
+            if (priceSetting.IsHidden())
             {
                 return 0;
             }
 
-            var relativePrice = ((decimal)itemPrice/100)*t.RelativeMarkup;
-            return (float) ((decimal)itemPrice + relativePrice + t.AbsoluteMarkup);
+            var relativePrice = ((decimal)itemPrice/100)*priceSetting.RelativeMarkup;
+            return (float) ((decimal)itemPrice + relativePrice + priceSetting.AbsoluteMarkup);
         }
 
         /// <summary>
@@ -73,8 +73,7 @@ namespace CustomerShop.Domain.Areas.Debtor.Model
                 else
                     itemTypeWithSize = itemTypeWithSize.Where(i => i.Sizes.Contains(18));
             }
-            var firstOrDefault = itemTypeWithSize.FirstOrDefault();
-            return firstOrDefault;
+            return itemTypeWithSize.FirstOrDefault();
         }
     }
 }

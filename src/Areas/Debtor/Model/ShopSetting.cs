@@ -159,13 +159,13 @@ namespace CustomerShop.Domain.Areas.Debtor.Model
                 // Called before the request-scoped provider is checked, so it throws if
                 // CustomerService is uninitialized or no session id or order is available, even
                 // when the provider would have been used.
-                var c = CustomerService.Instance.Context();
+                var customerContext = CustomerService.Instance.Context();
                
                 // A provider placed in the request items under this key takes precedence over the
                 // current order; outside a web request only the order is used.
                 var ctxCustomerVatGroupCodeProvider = HttpContext.Current != null ? HttpContext.Current.Items["ICustomerVATGroupCodeProvider"] as ICustomerVATGroupCodeProvider : null;
                 var providerToUse = ctxCustomerVatGroupCodeProvider ??
-                                    c.CurrentOrder;
+                                    customerContext.CurrentOrder;
                 var isNationalCustomer = providerToUse.CustomerVATGroupCode ==
                                          CustomerVATGroupCode.National;
                 // Inclusive-VAT wording is shown only when both hold; a shop with VAT-inclusive

@@ -30,7 +30,7 @@ namespace CustomerShop.Domain.Areas.Debtor.Services
         private const string CachePrefixKey = ":debtorContext";
         internal static Cache Cache => HttpRuntime.Cache;
         private static readonly DapperRepository repository = new DapperRepository();
-        internal static string debtorName;
+        internal static string subdomain;
 
         private static DebtorContext mocked;
         /// <summary>
@@ -106,7 +106,7 @@ namespace CustomerShop.Domain.Areas.Debtor.Services
 
         internal static void SetSubdomain(string name)
         {
-            debtorName = name;
+            subdomain = name;
         }
         
         private static DebtorContext GetContext()
@@ -117,7 +117,7 @@ namespace CustomerShop.Domain.Areas.Debtor.Services
                 return Cache.Ensure($"{CachePrefixKey}{CustomerId.Value}", TimeSpan.FromMinutes(1), () => GetContext(CustomerId.Value));
             // A name set through SetSubdomain overrides the request URL for every later request,
             // since the field is static.
-            var domain = debtorName ?? WebContext.Request.Url.ShopDomainFragment();
+            var domain = subdomain ?? WebContext.Request.Url.ShopDomainFragment();
             return Cache.Ensure(CachePrefixKey + domain, TimeSpan.FromMinutes(1),
                 () =>
                 {
