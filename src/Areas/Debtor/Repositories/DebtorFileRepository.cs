@@ -28,7 +28,6 @@ namespace CustomerShop.Domain.Areas.Debtor.Repositories
             List<DebtorFile> retval;
             try
             {
-                retval = new List<DebtorFile>();
                 var docs = _coll.Queryable.Where(f => f.CustomerId == customerId).ToList();
                 retval = docs.Select(f => f.ToDebtorFile()).ToList();
             }
