@@ -13,13 +13,13 @@ namespace CustomerShop.Domain.Areas.CRM.Models
         #region visittype converters
         public static string VisitTypeIntToString(VisitTypes visitType)
         {
-            switch ((int)visitType)
+            switch (visitType)
             {
-                case (int)VisitTypes.Scheduled:
+                case VisitTypes.Scheduled:
                     return "Aftalt";
-                case (int)VisitTypes.Unscheduled:
+                case VisitTypes.Unscheduled:
                     return "Uanmeldt";
-                case (int)VisitTypes.Phone:
+                case VisitTypes.Phone:
                     return "Telefon";
                 default:
                     // Any value without a case, including Na, shows as "-".
@@ -61,23 +61,23 @@ namespace CustomerShop.Domain.Areas.CRM.Models
         #region visitpurpose converters
         public static string VisitPurposeIntToString(Purposes visitPurpose)
         {
-            switch ((int)visitPurpose)
+            switch (visitPurpose)
             {
-                case (int)Purposes.Counselling:
+                case Purposes.Counselling:
                     return "Undervisning";
-                case (int)Purposes.Exhibit:
+                case Purposes.Exhibit:
                     return "Udstilling";
-                case (int)Purposes.Sales:
+                case Purposes.Sales:
                     return "Salg";
-                case (int)Purposes.Advice:
+                case Purposes.Advice:
                     return "Rådgivning";
-                case (int)Purposes.Fair:
+                case Purposes.Fair:
                     return "Messe";
-                case (int)Purposes.ConstructionSite:
+                case Purposes.ConstructionSite:
                     return "Byggeplads";
-                case (int)Purposes.MorningMeeting:
+                case Purposes.MorningMeeting:
                     return "Morgenmøde";
-                case (int)Purposes.Other:
+                case Purposes.Other:
                     return "Andet";
                 default:
                     return "-";
