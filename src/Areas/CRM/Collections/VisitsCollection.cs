@@ -60,8 +60,7 @@ namespace CustomerShop.Domain.Areas.CRM.Collections
 			if (!String.IsNullOrEmpty(salesmanId))
 				list = list.Where(v => v.SalesmanUserId == salesmanId);
 
-			var items = list.ToList();
-			return items;
+			return list.ToList();
 		}
 
 		/// <summary>
@@ -97,8 +96,7 @@ namespace CustomerShop.Domain.Areas.CRM.Collections
 		{
 			// Both bounds are inclusive. Soft-deleted visits and visits without a customer number
 			// are excluded.
-			var list = Collection.AsQueryable().Where(v => v.ScheduleDateTime >= from && v.ScheduleDateTime <= to && v.Deleted == null && v.CustomerNo != null);
-			return list;
+			return Collection.AsQueryable().Where(v => v.ScheduleDateTime >= from && v.ScheduleDateTime <= to && v.Deleted == null && v.CustomerNo != null);
 		}
 	}
 }
