@@ -194,7 +194,7 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
             new SimilarCarReducer(logger).Reduce(context);
 
             quality = context.Quality;
-            hasPcdVariance = context.HasPDCVariance;
+            hasPcdVariance = context.HasPCDVariance;
             // The first remaining candidate wins, so candidate order in the context decides ties.
             return context.Result.FirstOrDefault();
         }

@@ -42,7 +42,7 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Model.Reducers
 
         public int Quality { get; set; }
 
-        public bool HasPDCVariance { get; set; }
+        public bool HasPCDVariance { get; set; }
 
         /// <summary>
         /// Reading a missing key returns null instead of throwing, and setting a key overwrites any

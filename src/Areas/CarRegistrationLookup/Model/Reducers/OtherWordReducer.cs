@@ -20,14 +20,14 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Model.Reducers
         /// </summary>
         public override void Reduce(LookupContext context)
         {
-            if (!context.HasPDCVariance)
+            if (!context.HasPCDVariance)
             {
-                var pcs = context.Result.Select(i => i.PCD).Select(PitchCircleDiameter.Parse).Distinct().ToList();
-                var hasPCVariance = pcs.Count > 1;
-                if (hasPCVariance)
+                var pcds = context.Result.Select(i => i.PCD).Select(PitchCircleDiameter.Parse).Distinct().ToList();
+                var hasPcdVariance = pcds.Count > 1;
+                if (hasPcdVariance)
                 {
-                    Logger.WriteLine("Multiple PCD's found, marking in result. ({0} ... )", string.Join(", ", pcs.Take(10)));
-                    context.HasPDCVariance = true;
+                    Logger.WriteLine("Multiple PCD's found, marking in result. ({0} ... )", string.Join(", ", pcds.Take(10)));
+                    context.HasPCDVariance = true;
                 }
             }
 
