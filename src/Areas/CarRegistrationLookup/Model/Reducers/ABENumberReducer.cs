@@ -37,12 +37,12 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Model.Reducers
                 if (context["first-try"] == null)
                 {
                     context["first-try"] = "";
-                    var dotpos = context.AbeNumber.LastIndexOf("*", StringComparison.Ordinal);
-                    // dotpos > 0 excludes a leading "*", which would leave an empty prefix that
+                    var starPos = context.AbeNumber.LastIndexOf("*", StringComparison.Ordinal);
+                    // starPos > 0 excludes a leading "*", which would leave an empty prefix that
                     // every car matches.
-                    if (dotpos > 0 && dotpos < context.AbeNumber.Length)
+                    if (starPos > 0 && starPos < context.AbeNumber.Length)
                     {
-                        context.AbeNumber = context.AbeNumber.Substring(0, dotpos); //replace X-15*H*6 with X-15*H
+                        context.AbeNumber = context.AbeNumber.Substring(0, starPos); //replace X-15*H*6 with X-15*H
                         Reduce(context);
                     }
                 }

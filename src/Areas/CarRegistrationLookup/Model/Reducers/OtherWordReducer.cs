@@ -59,27 +59,27 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Model.Reducers
 
             // The Where inside each group is redundant with GroupBy, so every group holds exactly
             // its key.
-            var grouped = results.GroupBy(i => i.MatchCount)
+            var byMatchCount = results.GroupBy(i => i.MatchCount)
                                  .ToDictionary(i => i.Key, f => f.Where(m => m.MatchCount == f.Key).Select(i => i));
 
             // With no cars there are no keys, and results and Result stay as they were.
-            if (grouped.Keys.Any())
+            if (byMatchCount.Keys.Any())
             {
-                var maxMatches = grouped.Keys.Max();
-                Logger.WriteLine(string.Format("Found matches with {0} words, taking results with {1} {2} ({3})", string.Join(", ", grouped.Keys.OrderBy(i => i)), maxMatches, context, grouped.ContainsKey(maxMatches) ? string.Join(", ", grouped[maxMatches]) : ""));
-                results = grouped[maxMatches];
+                var maxMatches = byMatchCount.Keys.Max();
+                Logger.WriteLine(string.Format("Found matches with {0} words, taking results with {1} {2} ({3})", string.Join(", ", byMatchCount.Keys.OrderBy(i => i)), maxMatches, context, byMatchCount.ContainsKey(maxMatches) ? string.Join(", ", byMatchCount[maxMatches]) : ""));
+                results = byMatchCount[maxMatches];
             }
 
             // Runs on the max-match group, so the fewest-extra-words tie break only separates
             // equally good matches.
-            var grouped2 = results.GroupBy(i => i.ReverseNonMatch)
+            var byExtraWordCount = results.GroupBy(i => i.ReverseNonMatch)
                                   .ToDictionary(i => i.Key, f => f.Where(m => m.ReverseNonMatch == f.Key).Select(i => i.Car));
 
-            if (grouped2.Keys.Any())
+            if (byExtraWordCount.Keys.Any())
             {
-                var minNonMatches = grouped2.Keys.Min();
-                Logger.WriteLine(string.Format("Found matches with {0} words too many, taking results with {1} {2} ({3})", string.Join(", ", grouped2.Keys.OrderBy(i => i)), minNonMatches, context, grouped2.ContainsKey(minNonMatches) ? string.Join(", ", grouped2[minNonMatches]) : ""));
-                context.Result = grouped2[minNonMatches];
+                var minNonMatches = byExtraWordCount.Keys.Min();
+                Logger.WriteLine(string.Format("Found matches with {0} words too many, taking results with {1} {2} ({3})", string.Join(", ", byExtraWordCount.Keys.OrderBy(i => i)), minNonMatches, context, byExtraWordCount.ContainsKey(minNonMatches) ? string.Join(", ", byExtraWordCount[minNonMatches]) : ""));
+                context.Result = byExtraWordCount[minNonMatches];
             }
 
             var removed = notMatching.Except(context.Result);
