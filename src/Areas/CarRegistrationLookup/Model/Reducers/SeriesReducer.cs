@@ -98,11 +98,8 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Model.Reducers
         {
             using (var repo = new CarRepository())
             {
-                IEnumerable<Car>
-                    carResult =
-                        repo.Query(new CarByBrandAndServiesQuery(brand, replacement)).
+                return repo.Query(new CarByBrandAndServiesQuery(brand, replacement)).
                              ToList();
-                return carResult;
             }
         }
 
