@@ -54,7 +54,7 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
         /// <summary>
         /// If true, a stored registration that already has a matched car is returned without a new lookup.
         /// </summary>
-        private static bool UsedCachedResults = false;
+        private static bool UseCachedResults = false;
 
         /// <summary>
         /// Performs the lookup and insertion of information.
@@ -79,9 +79,9 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
             {
                 result = carRegistration;
 
-                // While UsedCachedResults is false, a stored registration with a matched car is
+                // While UseCachedResults is false, a stored registration with a matched car is
                 // still re-matched and saved again, so catalogue changes are picked up.
-                if (result.Car.HasValue && UsedCachedResults)
+                if (result.Car.HasValue && UseCachedResults)
                 {
                     return result;
                 }
@@ -225,26 +225,26 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
             var nodes = doc.DocumentNode.SelectNodes("//label");
             // Labels are matched on a fragment of the text, which keeps the match independent of
             // the leading Danish letters.
-            var node1 = nodes.FirstOrDefault(l => l.InnerText.Contains("rste effekt"));
-            if (node1 == null) return;
-            var parent = node1.ParentNode.ParentNode;
+            var label = nodes.FirstOrDefault(l => l.InnerText.Contains("rste effekt"));
+            if (label == null) return;
+            var parent = label.ParentNode.ParentNode;
 
             var rowElements = parent.SelectNodes(".//span").ToList();
             if (!rowElements.Any())
                 return;
 
-            var bar = rowElements.First();
-            if (bar == null || string.IsNullOrWhiteSpace(bar.InnerText))
+            var valueSpan = rowElements.First();
+            if (valueSpan == null || string.IsNullOrWhiteSpace(valueSpan.InnerText))
             {
                 return;
             }
 
-            var result = bar.InnerText;
-            if (string.IsNullOrWhiteSpace(result)) return;
+            var power = valueSpan.InnerText;
+            if (string.IsNullOrWhiteSpace(power)) return;
 
             // Only the part before the first dot is kept, so "75.00" becomes 75; a non-numeric
             // value leaves EngineSize unchanged.
-            var parts = result.Split('.');
+            var parts = power.Split('.');
             if (parts.Length == 0) return;
 
             int engineSize;
@@ -277,7 +277,7 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
             doc.Load(stream, Encoding.UTF8);
 
             // Model year
-            var modelyear = GetValue2(doc.DocumentNode, "Model-");
+            var modelyear = GetValueFromGrandparent(doc.DocumentNode, "Model-");
             if (!string.IsNullOrWhiteSpace(modelyear))
             {
                 int year;
@@ -306,14 +306,14 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
 
             {
                 var nodes = doc.DocumentNode.SelectNodes(".//label");
-                var node1 = nodes.FirstOrDefault(l => l.InnerText.Contains("Typeanmeldelses"));
-                if (node1 == null)
+                var label = nodes.FirstOrDefault(l => l.InnerText.Contains("Typeanmeldelses"));
+                if (label == null)
                 {
                     carRegistration.AddError("Invalid response from provider");
                 }
                 else
                 {
-                    var parent = node1.ParentNode.ParentNode;
+                    var parent = label.ParentNode.ParentNode;
 
                     var span = parent.SelectNodes(".//span").FirstOrDefault();
                     if (span == null || string.IsNullOrWhiteSpace(span.InnerText))
@@ -344,15 +344,15 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
 
             {
                 var nodes = doc.DocumentNode.SelectNodes(".//label");
-                var node2 = nodes.FirstOrDefault(l => l.InnerText.Contains("EF-Type-godkendelsenr"));
-                if (node2 == null)
+                var label = nodes.FirstOrDefault(l => l.InnerText.Contains("EF-Type-godkendelsenr"));
+                if (label == null)
                 {
                     carRegistration.AddError("Invalid response from provider");
                     // Returns early, but the fields set above stay on the registration.
                     return;
                 }
 
-                var parent = node2.ParentNode.ParentNode;
+                var parent = label.ParentNode.ParentNode;
 
                 var span = parent.SelectNodes(".//span").FirstOrDefault();
                 if (span == null || string.IsNullOrWhiteSpace(span.InnerText))
@@ -366,50 +366,50 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
         }
 
         /// <summary>
-        /// Takes the last span under the label's direct parent; GetValue2 is the same but looks one
-        /// level higher, under the grandparent.
+        /// Takes the last span under the label's direct parent; GetValueFromGrandparent is the same
+        /// but looks one level higher, under the grandparent.
         /// </summary>
         private static string GetValue(HtmlNode documentNode, string fieldName)
         {
             // Both labels and spans are searched, so the field name may appear in either element.
             var nodes = documentNode.SelectNodes("//label").Concat(documentNode.SelectNodes("//span"));
-            var node1 = nodes.FirstOrDefault(l => l.InnerText.Contains(fieldName));
-            if (node1 == null) return null;
+            var fieldNode = nodes.FirstOrDefault(l => l.InnerText.Contains(fieldName));
+            if (fieldNode == null) return null;
 
-            var parent = node1.ParentNode;
+            var parent = fieldNode.ParentNode;
 
             var rowElements = parent.SelectNodes(".//span").ToList();
             if (!rowElements.Any())
                 return null;
 
-            var bar = rowElements.Last();
-            if (bar == null || string.IsNullOrWhiteSpace(bar.InnerText))
+            var valueSpan = rowElements.Last();
+            if (valueSpan == null || string.IsNullOrWhiteSpace(valueSpan.InnerText))
             {
                 return null;
             }
 
-            return bar.InnerText;
+            return valueSpan.InnerText;
         }
 
-        private static string GetValue2(HtmlNode documentNode, string fieldName)
+        private static string GetValueFromGrandparent(HtmlNode documentNode, string fieldName)
         {
             var nodes = documentNode.SelectNodes("//label").Concat(documentNode.SelectNodes("//span"));
-            var node1 = nodes.FirstOrDefault(l => l.InnerText.Contains(fieldName));
-            if (node1 == null) return null;
+            var fieldNode = nodes.FirstOrDefault(l => l.InnerText.Contains(fieldName));
+            if (fieldNode == null) return null;
 
-            var parent = node1.ParentNode.ParentNode;
+            var parent = fieldNode.ParentNode.ParentNode;
 
             var rowElements = parent.SelectNodes(".//span").ToList();
             if (!rowElements.Any())
                 return null;
 
-            var bar = rowElements.Last();
-            if (bar == null || string.IsNullOrWhiteSpace(bar.InnerText))
+            var valueSpan = rowElements.Last();
+            if (valueSpan == null || string.IsNullOrWhiteSpace(valueSpan.InnerText))
             {
                 return null;
             }
 
-            return bar.InnerText;
+            return valueSpan.InnerText;
         }
 
         private static void DecorateCarRegistrationWithSKATInformation(string registrationNumber, CarRegistration carRegistration)
@@ -616,7 +616,7 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
                             using (var jsonReader = new JsonTextReader(reader))
                             {
                                 var serializer = new JsonSerializer();
-                                var result = serializer.Deserialize<NummerpaldeNetResponse>(jsonReader);
+                                var result = serializer.Deserialize<NummerpladeNetResponse>(jsonReader);
                                 // An empty body reads as null.
                                 return result?.ParseRegistrationNumber();
                             }
@@ -635,7 +635,7 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Services
             }
         }
 
-        private class NummerpaldeNetResponse
+        private class NummerpladeNetResponse
         {
             //  {"redirect":1,"new_plate":1,"status":[{"status_code":3,"status_msg":"Switch URL 2","status_title":"78514,495,618,153,6,50248,2154f88cb63d7c0fc856798cd4021714"},{"status_code":4,"status_msg":"Switch URL 3","status_title":"78526,495,618,153,3,50234,103720730b19ed28d4d11c2ad22bdee5"}]}
             public NummerpladeNetStatus[] Status;
