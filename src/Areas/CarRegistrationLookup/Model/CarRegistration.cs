@@ -26,9 +26,9 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Model
         /// Builds an instance holding only errors, with no registration number, so IsSuccess is
         /// false unless EFTypeApprovalNumber is set later.
         /// </summary>
-        private CarRegistration(IEnumerable<string> newErros)
+        private CarRegistration(IEnumerable<string> newErrors)
         {
-            errors.AddRange(newErros);
+            errors.AddRange(newErrors);
         }
 
         private CarRegistration(string registrationNumber)
