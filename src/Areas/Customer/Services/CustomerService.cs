@@ -41,7 +41,7 @@ namespace CustomerShop.Domain.Areas.Customer.Services
             return _instance;
         }
 
-        internal static object IsInWebContext()
+        internal static bool IsInWebContext()
         {
             return HostingEnvironment.IsHosted;
         }
