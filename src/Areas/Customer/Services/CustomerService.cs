@@ -27,7 +27,7 @@ namespace CustomerShop.Domain.Areas.Customer.Services
         /// <summary>
         /// Shared across all instances and sessions, keyed by customer session id.
         /// </summary>
-        private static readonly MemoryCache OrderCache = new MemoryCache(string.Format("{0}{1}", "CustomerService", "Order"), null);
+        private static readonly MemoryCache OrderCache = new MemoryCache("CustomerServiceOrder", null);
 
         /// <summary>
         /// A second call throws rather than replacing the strategies. The check is unsynchronized,
