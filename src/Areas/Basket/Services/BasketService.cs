@@ -82,10 +82,7 @@ namespace CustomerShop.Domain.Areas.Basket.Services
             var items = new ItemRepository().Query(new ItemsByIdsQuery(context.CustomerId, itemIds));
             foreach (var item in items.Where(i => !(i is IContextPriced)))
             {
-                // Copies the loop variable so that the Where lambda below captures this
-                // iteration's item.
-                var item1 = item;
-                var orderLines = order.DecendingOrderLines.Where(i => i.ItemId == item1.ItemId);
+                var orderLines = order.DecendingOrderLines.Where(i => i.ItemId == item.ItemId);
                 foreach (var orderLine in orderLines)
                     orderLine.UpdateItemAndPrice(context, item, orderLine.Quantity, order);
             }
