@@ -62,7 +62,7 @@ namespace CustomerShop.Domain.Areas.Basket.Services
                                 // Returns the stored copy rather than the in-memory order.
                                 return orderRepository[order.Id];
                             })()
-                    : new Func<Order>(() => order)();
+                    : order;
         }
 
         /// <summary>
