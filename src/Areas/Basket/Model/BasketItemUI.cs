@@ -49,15 +49,13 @@ namespace CustomerShop.Domain.Areas.Basket.Model
 
 		public static BasketItemUI Map(OrderLine orderLine)
 		{
-			var result = new BasketItemUI { ItemId = orderLine.ItemId, Quantity = orderLine.Quantity };
-			return result;
+			return new BasketItemUI { ItemId = orderLine.ItemId, Quantity = orderLine.Quantity };
 		}
 
         public static BasketItemUI MapLight(OrderLine orderLine, Item item)
 		{
 			// A null item gives an empty ItemType rather than a null one.
-			var result = new BasketItemUI { ItemId = orderLine.ItemId, Quantity = orderLine.Quantity, ItemType = item != null ? item.GetType().Name.Camelcase(): ""};
-			return result;
+			return new BasketItemUI { ItemId = orderLine.ItemId, Quantity = orderLine.Quantity, ItemType = item != null ? item.GetType().Name.Camelcase(): ""};
 		}
 
 
@@ -161,8 +159,7 @@ namespace CustomerShop.Domain.Areas.Basket.Model
 	    {
 			// Children without a materialized Item sort as 0, which places them before items with
 			// a positive SortOrder.
-			var sorted = orderLine.OrderBy(i => i.Item == null ? 0 : i.Item.SortOrder).ToList();
-	        return sorted;
+			return orderLine.OrderBy(i => i.Item == null ? 0 : i.Item.SortOrder).ToList();
 	    }
 
 	    public IEnumerable<int> OrderQuantiyOptions { get; set; }

@@ -63,8 +63,7 @@ namespace CustomerShop.Domain.Areas.Basket.Queries
 		{
 			// The orderid as id alias fills Order.Id. The following * also returns orderid under
 			// its own name.
-			var result = connection.Query<Order>("select orderid as id, * from cs.orders where orderId in @orderIds", new {orderIds});
-			return result;
+			return connection.Query<Order>("select orderid as id, * from cs.orders where orderId in @orderIds", new {orderIds});
 		}
 	}
 }
