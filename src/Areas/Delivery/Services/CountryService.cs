@@ -43,9 +43,7 @@ namespace CustomerShop.Domain.Areas.Delivery.Services
 
         public async Task<CountrySpecification> DecideCurrent(CancellationToken cancellationToken = default(CancellationToken))
         {
-            var country = await GetDefault(cancellationToken);
-                      
-            return country;
+            return await GetDefault(cancellationToken);
         }
 
         /// <summary>
@@ -70,17 +68,15 @@ namespace CustomerShop.Domain.Areas.Delivery.Services
 
             var debtorsCountries = await GetDebtorCountryOptions(cancellationToken);
 
-            var available = debtorsCountries;
-            var storedDefault = available.FirstOrDefault(l => l.IsSelectable && l.IsDefault);
+            var storedDefault = debtorsCountries.FirstOrDefault(l => l.IsSelectable && l.IsDefault);
 
-            CountrySpecification defaultSpec = null;
             if (storedDefault != null)
             {
                 // Stored codes are trimmed before lookup, so padded column values still match.
                 return this[storedDefault.TwoLetterISORegionName.Trim()];
             }
 
-            return defaultSpec ?? this["dk"];
+            return this["dk"];
         }
 
         /// <summary>
@@ -91,16 +87,14 @@ namespace CustomerShop.Domain.Areas.Delivery.Services
 
             var debtorsCountries = GetDebtorCountryOptionsSync();
 
-            var available = debtorsCountries;
-            var storedDefault = available.FirstOrDefault(l => l.IsSelectable && l.IsDefault);
+            var storedDefault = debtorsCountries.FirstOrDefault(l => l.IsSelectable && l.IsDefault);
 
-            CountrySpecification defaultSpec = null;
             if (storedDefault != null)
             {
                 return this[storedDefault.TwoLetterISORegionName.Trim()];
             }
 
-            return defaultSpec ?? this["dk"];
+            return this["dk"];
         }
 
         /// <summary>
@@ -131,8 +125,8 @@ namespace CustomerShop.Domain.Areas.Delivery.Services
         internal async Task<IEnumerable<Tuple<CountrySpecification, DebtorCountryOption>>> GetOptions(CancellationToken cancellationToken = default(CancellationToken))
         {
             await EnsureDebtorsSettings(cancellationToken);
-            var tems = await GetDebtorCountryOptions(cancellationToken);
-            return tems.Select(i => Tuple.Create(this[i.TwoLetterISORegionName], i));
+            var options = await GetDebtorCountryOptions(cancellationToken);
+            return options.Select(i => Tuple.Create(this[i.TwoLetterISORegionName], i));
         }
 
         private IEnumerable<DebtorCountryOption> GetDebtorCountryOptionsSync()
