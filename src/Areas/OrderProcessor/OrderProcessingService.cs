@@ -52,10 +52,10 @@ namespace CustomerShop.Domain.Areas.OrderProcessor
             Log.Info($"Environment: {ConfigurationManager.AppSettings["Environment"]}");
             Log.Info($"Sending mails to debtors: {_shouldSendMailsToDebtor}");
             Log.Info("Initializing");
-            timer.Elapsed += (a, e) => Process();
+            timer.Elapsed += (sender, args) => Process();
             // Logs crashes from any thread in the process before it ends.
             AppDomain.CurrentDomain.UnhandledException +=
-                (e, a) => Log.Fatal(a.ExceptionObject);
+                (sender, args) => Log.Fatal(args.ExceptionObject);
         }
 
 
@@ -112,20 +112,20 @@ namespace CustomerShop.Domain.Areas.OrderProcessor
 
             // ToList fixes the order list before any mail is sent, so changes made during sending
             // do not affect this pass.
-            getOrdersFunc().ToList().ForEach(o => SafeExecute(o, action));
+            getOrdersFunc().ToList().ForEach(orderId => SafeExecute(orderId, action));
         }
 
-        private static void SafeExecute(Guid guid, Action<Guid> action)
+        private static void SafeExecute(Guid orderId, Action<Guid> action)
         {
-            Log.InfoFormat("Processing single item: {0} ", guid);
+            Log.InfoFormat("Processing single item: {0} ", orderId);
             try
             {
                 // A failure on one order is logged and the loop goes on to the next order.
-                action(guid);
+                action(orderId);
             }
             catch (Exception ex)
             {
-                Log.Error($"Unable to execute action - orderId {guid}", ex);
+                Log.Error($"Unable to execute action - orderId {orderId}", ex);
             }
         }
     }
