@@ -73,13 +73,13 @@ namespace CustomerShop.Domain.Areas.PCDWarning
         /// </summary>
         public bool ShouldWarn(Car car, int? yearHint = null)
         {
-            IEnumerable<int> carIdsWihPcDDuplicates;
+            IEnumerable<int> carIdsWithPcdDuplicates;
             using (var repo = new CarRepository())
             {
-                carIdsWihPcDDuplicates = repo.Query(new CarsWithMultiplePCDsQuery(car.YearBegin ?? 0, car.YearEnd ?? 0, yearHint));
+                carIdsWithPcdDuplicates = repo.Query(new CarsWithMultiplePCDsQuery(car.YearBegin ?? 0, car.YearEnd ?? 0, yearHint));
             }
             
-            return carIdsWihPcDDuplicates.Contains(car.CarId);
+            return carIdsWithPcdDuplicates.Contains(car.CarId);
         }
     }
 }
