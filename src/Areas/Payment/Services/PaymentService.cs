@@ -30,7 +30,7 @@ namespace CustomerShop.Domain.Areas.Payment.Services {
         /// Static, so card logos are shared across every instance and request for ten minutes per
         /// customer.
         /// </summary>
-        private static MemoryCache HasCreditcardPaymentCache = new MemoryCache("PaymentService");
+        private static MemoryCache CardLogoCache = new MemoryCache("PaymentService");
 
         public void SelectPaymentMethod(Order order, DebtorContext context, PaymentOptionType paymentOptionType)
         {
@@ -41,16 +41,15 @@ namespace CustomerShop.Domain.Areas.Payment.Services {
         public IEnumerable<Tuple<string, string>> CardLogos(int customerId)
         {
             var key = $"{customerId}-card-logos";
-            var cache = HasCreditcardPaymentCache[key];
-            var res = cache as IEnumerable<Tuple<string, string>>;
-            if (res != null)
-                return res;
+            var cardLogos = CardLogoCache[key] as IEnumerable<Tuple<string, string>>;
+            if (cardLogos != null)
+                return cardLogos;
             var paymentOptions = repository.Query(new PaymentTypesByCustomerIdQuery(customerId, 0));
             // An empty result is not cached, so the next call queries again.
             if (paymentOptions == null)
                 return Enumerable.Empty<Tuple<string, string>>();
 
-            res =
+            cardLogos =
                 paymentOptions
                     // only show the payment methods which are actually cardpayment
                     .Where(i => i.PaymentAction == "CardPayment" || i.PaymentAction == "PayLike")
@@ -58,8 +57,8 @@ namespace CustomerShop.Domain.Areas.Payment.Services {
                     .DistinctBy(i => i.Item1)
                     .ToList();
             // Add leaves an existing entry in place if another request cached the same key first.
-            HasCreditcardPaymentCache.Add(key, res, DateTimeOffset.UtcNow.AddMinutes(10));
-            return res;
+            CardLogoCache.Add(key, cardLogos, DateTimeOffset.UtcNow.AddMinutes(10));
+            return cardLogos;
         }
 
         public CreditcardPayment Initialize(Order order, DebtorContext context)
