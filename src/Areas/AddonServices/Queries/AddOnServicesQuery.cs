@@ -47,12 +47,12 @@ namespace CustomerShop.Domain.Areas.AddonServices.Queries
             IEnumerable<AddonServiceItem> result;
 
             // customerId is passed as a parameter, but the SQL text shown never references it.
-            using (var gr = connection.QueryMultiple(sqlString, new {customerId = _context.CustomerId}))
+            using (var grid = connection.QueryMultiple(sqlString, new {customerId = _context.CustomerId}))
             {
                 // Both sources are materialised here, so the reader is consumed before the grid is
                 // disposed.
                 result = Enumerable.Empty<AddonServiceItem>()
-                        .Concat(gr.Read<AddonServiceItem>().ToList())
+                        .Concat(grid.Read<AddonServiceItem>().ToList())
                         // Fixed Items
                         .Concat(GetFixedItems().ToList())
                         .ToList()
