@@ -379,13 +379,13 @@ namespace CustomerShop.Domain.Areas.Basket.Model {
             var fixedItemIds = FixedItemRepository.FixedItems.Values.Select(i => i.ItemId);
             // Counts top-level lines other than fixed items such as fees, so a basket holding only
             // fixed items is treated as empty.
-            var itemCount = this.Where(d => !fixedItemIds.Contains(d.ItemId)).ToList();
+            var countedLines = this.Where(d => !fixedItemIds.Contains(d.ItemId)).ToList();
             // Nested lines count only when their item is an UpsaleItem and their parent is found
             // in this order; other nested lines are left out.
-            var upsaleItems = DecendingOrderLines.Where(p => p.ParentId != null).Select(i => new {line = i, parent = DecendingOrderLines.FirstOrDefault(p => p.Id == i.ParentId)}).Where(p => p.parent != null).Where(l => l.line.Item is UpsaleItem).Select(f => f.line).ToList();
-            itemCount = itemCount.Concat(upsaleItems).ToList();
+            var upsaleLines = DecendingOrderLines.Where(p => p.ParentId != null).Select(i => new {line = i, parent = DecendingOrderLines.FirstOrDefault(p => p.Id == i.ParentId)}).Where(p => p.parent != null).Where(l => l.line.Item is UpsaleItem).Select(f => f.line).ToList();
+            countedLines = countedLines.Concat(upsaleLines).ToList();
 
-            return itemCount.Sum(i => i.Quantity);
+            return countedLines.Sum(i => i.Quantity);
         }
 
 
