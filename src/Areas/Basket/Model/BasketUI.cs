@@ -72,7 +72,7 @@ namespace CustomerShop.Domain.Areas.Basket.Model
             PaymentOption paymentOption = repository.Query(new PaymentTypesByCustomerIdQuery(context.CustomerId, order.TotalInclVat))
                 .SingleOrDefault(p => p.PaymentId == order.PaymentId);
 
-            var basketItemUI = new BasketUI
+            var basketUI = new BasketUI
             {
                 PaymentViewModel = PaymentViewModel.Map(paymentDetails),
                 OrderId = order.Id,
@@ -83,20 +83,20 @@ namespace CustomerShop.Domain.Areas.Basket.Model
             };
             // Lines without an item sort as 0, so they come before any item with a positive sort
             // order; within one sort order, newer lines come first.
-            basketItemUI.BasketItemUIs = order.OrderBy(i => i.Item?.SortOrder ?? 0)
+            basketUI.BasketItemUIs = order.OrderBy(i => i.Item?.SortOrder ?? 0)
                 .ThenByDescending(i => i.Created)
                 .Select(orderLine => BasketItemUI.Map(order, orderLine, items, context.ShopSetting, fallbackToMaterializedItem)).ToList();
-            basketItemUI.ApprovalToken = order.ApprovalToken;
-            basketItemUI.Address = AddressUI.Map(order);
-            basketItemUI.ShipToDealer = order.ShipToDealer;
-            basketItemUI.Delivery = ViewModel.DeliveryUI.Map(order);
+            basketUI.ApprovalToken = order.ApprovalToken;
+            basketUI.Address = AddressUI.Map(order);
+            basketUI.ShipToDealer = order.ShipToDealer;
+            basketUI.Delivery = ViewModel.DeliveryUI.Map(order);
             // Items can repeat when several order lines share an item, and ToDictionary throws on
             // a duplicate key, so items are made distinct by ItemId first.
-            basketItemUI.ExpectedDelivery = order.CalculateExpectedDelivery(context.ShopSetting, items.DistinctBy(i => i.ItemId).ToDictionary(i => i.ItemId, i => i));
-            basketItemUI.NumericOrderId = order.NumericOrderId;
+            basketUI.ExpectedDelivery = order.CalculateExpectedDelivery(context.ShopSetting, items.DistinctBy(i => i.ItemId).ToDictionary(i => i.ItemId, i => i));
+            basketUI.NumericOrderId = order.NumericOrderId;
             // An order not yet accepted shows its creation time.
-            basketItemUI.Accepted = order.Accepted ?? order.Created;
-            return basketItemUI;
+            basketUI.Accepted = order.Accepted ?? order.Created;
+            return basketUI;
         }
     }
 }
