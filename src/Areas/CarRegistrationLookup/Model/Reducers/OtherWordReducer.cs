@@ -20,16 +20,7 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Model.Reducers
         /// </summary>
         public override void Reduce(LookupContext context)
         {
-            if (!context.HasPCDVariance)
-            {
-                var pcds = context.Result.Select(i => i.PCD).Select(PitchCircleDiameter.Parse).Distinct().ToList();
-                var hasPcdVariance = pcds.Count > 1;
-                if (hasPcdVariance)
-                {
-                    Logger.WriteLine("Multiple PCD's found, marking in result. ({0} ... )", string.Join(", ", pcds.Take(10)));
-                    context.HasPCDVariance = true;
-                }
-            }
+            MarkPCDVariance(context);
 
             // The words come from what is left of the lookup text after earlier reducers, plus the
             // interesting words they added.

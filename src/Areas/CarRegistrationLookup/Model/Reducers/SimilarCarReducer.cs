@@ -28,16 +28,7 @@ namespace CustomerShop.Domain.Areas.CarRegistrationLookup.Model.Reducers
             }
             else if (context.Result.Count() > 1 && context.Result.Any(i => i.RimSizes().Any()))
             {
-                if (!context.HasPCDVariance)
-                {
-                    var pcds = context.Result.Select(i => i.PCD).Select(PitchCircleDiameter.Parse).Distinct().ToList();
-                    var hasPcdVariance = pcds.Count > 1;
-                    if (hasPcdVariance)
-                    {
-                        Logger.WriteLine("Multiple PCD's found, marking in result. ({0} ... )", string.Join(", ", pcds.Take(10)));
-                        context.HasPCDVariance = true;
-                    }
-                }
+                MarkPCDVariance(context);
 
                 if (context.Result.Any(i => i.RimSizes().Any()))
                 {
